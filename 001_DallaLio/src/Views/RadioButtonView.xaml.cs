@@ -1,0 +1,51 @@
+using System;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using DallaLio.Helpers;
+
+namespace DallaLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RadioButtonView : ContentView
+    {
+        /// <summary>
+        /// Holds the translated label text as shown, not a fixed key, so its value depends on the
+        /// current language.
+        /// </summary>
+        public string SelectedRadioValue { get; set; }
+        bool contactradio, feedbackradio;
+        public RadioButtonView()
+        {
+           InitializeComponent();
+            contactradio = true;
+            feedbackradio = true;
+            // Contact starts checked in the XAML, so the default is its translated label. This
+            // must follow InitializeComponent, which creates lbl1.
+            SelectedRadioValue = lbl1.Text;
+        }
+        void OnButtonTapped(object sender, EventArgs e)
+        {
+            contactradio = true;
+            contact.Source = "radiobtnchk.png";
+            SelectedRadioValue = lbl1.Text;
+            if (feedbackradio.Equals(true))
+            {
+                feedback.Source = "radiobtnunchk.png";
+                feedbackradio = false;
+            }
+        }
+
+        void OnButtonTapped1(object sender, EventArgs e)
+        {
+            feedbackradio = true;
+            feedback.Source = "radiobtnchk.png";
+            SelectedRadioValue = lbl2.Text;
+            if (contactradio.Equals(true))
+            {
+                contact.Source = "radiobtnunchk.png";
+                contactradio = false;
+            }
+        }
+    }
+}
