@@ -9,6 +9,12 @@ namespace DallaLio
     public partial class App : Application
     {
         /// <summary>
+        /// Base address of the portal's web API; the environment variable DALLALIO_API_URL points
+        /// it elsewhere.
+        /// </summary>
+        public static string ApiUrl => Environment.GetEnvironmentVariable("DALLALIO_API_URL") ?? "https://portal.example";
+
+        /// <summary>
         /// The title, data and navigation flag are used only on Android and UWP; iOS ignores them.
         /// </summary>
         public App(string ntitle, string ndata, bool shallNavigate)

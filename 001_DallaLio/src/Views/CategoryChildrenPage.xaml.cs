@@ -588,7 +588,7 @@ namespace DallaLio.Views
         /// </summary>
         public async Task<CheckSubscriptions> Checksub(int iD, List<Post> postlist, string EventTitle)
         {
-            string _baseUri = "https://subscriptions.example/wp-json/v1/subscribers/" + SubscriberID;
+            string _baseUri = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
             var httpClient = new HttpClient();
             var response = await httpClient.GetAsync(_baseUri);
             if (response.IsSuccessStatusCode)
@@ -839,7 +839,7 @@ namespace DallaLio.Views
             var httpContent = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
             // .Result blocks the UI thread until the POST completes.
-            var response = httpClient.PostAsync("https://subscriptions.example/wp-json/v1/subscribers", httpContent).Result;
+            var response = httpClient.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", httpContent).Result;
 
             if (response.IsSuccessStatusCode)
             {
@@ -898,7 +898,7 @@ namespace DallaLio.Views
             {
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
                 Method = HttpMethod.Delete,
-                RequestUri = new Uri("https://subscriptions.example/wp-json/v1/subscribers")
+                RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
             var response = httpClient.SendAsync(requestObj).Result;
 
@@ -938,7 +938,7 @@ namespace DallaLio.Views
         /// </summary>
         public async Task<CheckSubscriptions> Checksub()
         {
-            string _baseUri = "https://subscriptions.example/wp-json/v1/subscribers/" + SubscriberID;
+            string _baseUri = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
             var httpClient = new HttpClient();
             var response = httpClient.GetAsync(_baseUri).Result;
             if (response.IsSuccessStatusCode)

@@ -97,7 +97,7 @@ namespace DallaLio.Views
 
             // .Result blocks the calling thread until the POST completes. A network failure throws
             // here, and a non-success status shows nothing to the user.
-            System.Net.Http.HttpResponseMessage response = client.PostAsync("https://contact-portal.example/wp-json/v1/contact", output).Result;
+            System.Net.Http.HttpResponseMessage response = client.PostAsync(App.ApiUrl + "/wp-json/v1/contact", output).Result;
 
 
 

@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 using DallaLio.ViewModel;
 using Newtonsoft.Json;
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.Args;
 using DallaLio.Helpers;
 using System.Windows.Input;
 using Plugin.Connectivity;
@@ -787,7 +786,7 @@ namespace DallaLio.Views
             HttpClient httpClient = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
 
-            HttpResponseMessage response = httpClient.PostAsync("https://portal.example/wp-json/v1/read-Allnotification", content).Result;
+            HttpResponseMessage response = httpClient.PostAsync(App.ApiUrl + "/wp-json/v1/read-Allnotification", content).Result;
             if (response.IsSuccessStatusCode)
             {
                 var results = response.Content.ReadAsStringAsync().Result;
@@ -797,7 +796,7 @@ namespace DallaLio.Views
 
         public async Task<string> GetNotificationCount()
         {
-            string url = "https://portal.example/wp-json/v1/subscribers/" + subscriberid + "/unread-count";
+            string url = App.ApiUrl + "/wp-json/v1/subscribers/" + subscriberid + "/unread-count";
 
             HttpClient httpClient = new HttpClient();
 
@@ -816,7 +815,7 @@ namespace DallaLio.Views
 
         public async Task<string> GetMtApiData()
         {
-            string url = "https://portal.example/wp-json/v1/taxonomies?with_post=1&lang=mt" ;
+            string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1&lang=mt" ;
 
             HttpClient httpClient = new HttpClient();
             HttpResponseMessage response = await httpClient.GetAsync(url);
@@ -865,7 +864,7 @@ namespace DallaLio.Views
         }
         public async Task<string> GetEnApiData()
         {
-            string url = "https://portal.example/wp-json/v1/taxonomies?with_post=1";
+            string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1";
 
             HttpClient httpClient = new HttpClient();
             HttpResponseMessage response = await httpClient.GetAsync(url);
@@ -962,7 +961,7 @@ namespace DallaLio.Views
 
         public async Task<string> UpdateEnApiData()
         {
-            string url = "https://portal.example/wp-json/v1/taxonomies?with_post=1";
+            string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1";
 
             HttpClient httpClient = new HttpClient();
             string newresp = await httpClient.GetStringAsync(url);
@@ -1002,7 +1001,7 @@ namespace DallaLio.Views
         {
             //subscribers/:id
 
-            var url = "https://portal.example/wp-json/v1/subscribers/" + subscriberid;
+            var url = App.ApiUrl + "/wp-json/v1/subscribers/" + subscriberid;
             var httpClient = new HttpClient();
             HttpResponseMessage response = await httpClient.GetAsync(url);
             if (response.IsSuccessStatusCode)
@@ -1022,7 +1021,7 @@ namespace DallaLio.Views
         public async Task<string> UpdateMtApiData()
         {
 
-            string url = "https://portal.example/wp-json/v1/taxonomies?with_post=1&lang=mt";
+            string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1&lang=mt";
 
             HttpClient httpClient = new HttpClient();
             string newresp = await httpClient.GetStringAsync(url);

@@ -46,7 +46,7 @@ namespace DallaLio.Views
 
 		public async Task<CategoryViewModel> GetAPIDataAsync()
 		{
-            var baseUrl = "https://portal.example/wp-json/wp/v2/events_schemes/categories";
+            var baseUrl = App.ApiUrl + "/wp-json/wp/v2/events_schemes/categories";
 			var httpClient = new HttpClient();
 			var response = await httpClient.GetAsync(baseUrl);
 

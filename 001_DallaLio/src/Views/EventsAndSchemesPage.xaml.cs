@@ -654,7 +654,7 @@ namespace DallaLio.Views
         /// </summary>
         public async Task<CheckSubscriptions> Checksub()
         {
-            var contentTagToBeRequested = "https://subscriptions.example/wp-json/v1/subscribers/"+ SubscriberID;
+            var contentTagToBeRequested = App.ApiUrl + "/wp-json/v1/subscribers/"+ SubscriberID;
 
 
             HttpClient client1 = new HttpClient();
@@ -715,7 +715,7 @@ namespace DallaLio.Views
             HttpClient client = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            var httpResponseMessage = client.PostAsync("https://subscriptions.example/wp-json/v1/subscribers", content).Result;
+            var httpResponseMessage = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
             if (httpResponseMessage.IsSuccessStatusCode)
             {
                 var resultString = httpResponseMessage.Content.ReadAsStringAsync().Result;
@@ -766,7 +766,7 @@ namespace DallaLio.Views
             var request = new HttpRequestMessage()
             {
                 RequestUri = new Uri(
-                   "https://subscriptions.example/wp-json/v1/subscribers"),
+                   App.ApiUrl + "/wp-json/v1/subscribers"),
                 Method = HttpMethod.Delete,
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
             };

@@ -299,7 +299,7 @@ namespace DallaLio.Views
         {
             var client = new System.Net.Http.HttpClient();
             var content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
-            string url = "https://subscriptions.example/wp-json/v1/subscribers";
+            string url = App.ApiUrl + "/wp-json/v1/subscribers";
             // .Result blocks the calling UI thread until the server answers. A network exception
             // propagates out of the click handler.
             var response = client.PostAsync(url, content).Result;
@@ -358,7 +358,7 @@ namespace DallaLio.Views
             {
                 Content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json"),
                 Method = System.Net.Http.HttpMethod.Delete,
-                RequestUri = new Uri("https://subscriptions.example/wp-json/v1/subscribers"),
+                RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers"),
             };
 
 
@@ -408,7 +408,7 @@ namespace DallaLio.Views
         /// </summary>
         public async System.Threading.Tasks.Task<CheckSubscriptions> Checksub()
         {
-            string url = "https://subscriptions.example/wp-json/v1/subscribers/" + SubscriberID;
+            string url = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
             var client = new System.Net.Http.HttpClient();
             var response = client.GetAsync(url).Result;
 

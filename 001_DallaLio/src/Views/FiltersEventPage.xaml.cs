@@ -257,7 +257,7 @@ namespace DallaLio.Views
         {
             var client = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
-            var response = client.PostAsync("https://subscriptions.example/wp-json/v1/subscribers", content).Result;
+            var response = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
 
             if (response.IsSuccessStatusCode)
             {
@@ -308,7 +308,7 @@ namespace DallaLio.Views
             {
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
                 Method = HttpMethod.Delete,
-                RequestUri = new Uri("https://subscriptions.example/wp-json/v1/subscribers")
+                RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
             var response = client.SendAsync(req).Result;
 
@@ -418,7 +418,7 @@ namespace DallaLio.Views
         public async Task<CheckSubscriptions> Checksub()
         {
             // The subscriber ID is appended as the last path segment.
-            var url = "https://subscriptions.example/wp-json/v1/subscribers/" + SubscriberID + "";
+            var url = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID + "";
 
             var client = new HttpClient();
             var response = client.GetAsync(url).Result;

@@ -13,7 +13,7 @@ namespace DallaLio.Views
         /// <summary>
         /// Defaults to LayoutOptions.Start until a value is set.
         /// </summary>
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create("Orientation", typeof(LayoutOptions), typeof(CategroyFilter), LayoutOptions.Start);
+        public static readonly BindableProperty OrientationProperty = BindableProperty.Create("Orientation", typeof(LayoutOptions), typeof(FisheriesDescription), LayoutOptions.Start);
 
         public FisheriesDescription()
         {

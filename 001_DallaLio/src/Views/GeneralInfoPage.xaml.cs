@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using System;
 using DallaLio.Helpers;
 using Plugin.XamJam.Screen;
+using Plugin.XamJam.Screen.Abstractions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -101,11 +102,11 @@ namespace DallaLio.Views
             // stays empty.
             if (lang == "en")
             {
-                RestUrl = "https://incentives.example/wp-json/v1/pages/52";
+                RestUrl = App.ApiUrl + "/wp-json/v1/pages/52";
             }
             else if (lang == "mt")
             {
-                RestUrl = "https://incentives.example/wp-json/v1/pages/52?lang=mt";
+                RestUrl = App.ApiUrl + "/wp-json/v1/pages/52?lang=mt";
             }
 
 

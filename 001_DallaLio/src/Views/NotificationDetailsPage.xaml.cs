@@ -1,7 +1,6 @@
-using DallaLio.Model;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
-using DallaLio.AlertVM;
 using Plugin.XamJam.Screen;
 using System.Resources;
 using Newtonsoft.Json;

@@ -110,7 +110,7 @@ namespace DallaLio.Views
         #region APIView
         public async Task<string> GetAllNotifications()
         {
-            string URI = "https://portal.example/wp-json/v1/subscribers/" + SubscriberID + "/notifications";
+            string URI = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID + "/notifications";
 
             HttpClient client = new HttpClient();
             HttpResponseMessage response = await client.GetAsync(URI);
@@ -148,7 +148,7 @@ namespace DallaLio.Views
         public void MarkRead_bkp(UpdateNotificationCountModel data)
         {
             HttpClient client = new HttpClient();
-            var uri = "https://portal.example/wp-json/v1/read-Allnotification";
+            var uri = App.ApiUrl + "/wp-json/v1/read-Allnotification";
             var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
             HttpResponseMessage response = client.PostAsync(uri, content).Result;
@@ -165,7 +165,7 @@ namespace DallaLio.Views
         public async Task<string> MarkRead(UpdateNotificationCountModel data)
         {
             HttpClient client = new HttpClient();
-            var uri = "https://portal.example/wp-json/v1/read-Allnotification";
+            var uri = App.ApiUrl + "/wp-json/v1/read-Allnotification";
             var content = new StringContent
                (JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
@@ -190,7 +190,7 @@ namespace DallaLio.Views
         public async Task<string> DeleteAllNotifications()
         {
             HttpClient client = new HttpClient();
-            string URI = "https://portal.example/wp-json/v1/subscribers/" + SubscriberID + "/clear";
+            string URI = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID + "/clear";
 
             // The clear request is sent with an empty body; the subscriber is identified only by
             // the URL path.

@@ -165,9 +165,8 @@ namespace DallaLio.Views
             else
             {
                 // Budget entries are shown one per line.
-                var fullTagString = "\r\n";
 
-                budget.Text = string.Join(fullTagString, MainPost[index].Budget);
+                budget.Text = string.Join("\r\n", MainPost[index].Budget);
             }
 
             if (MainPost[index].Co_Financing == null)
@@ -761,7 +760,7 @@ namespace DallaLio.Views
             StringContent(JsonConvert.SerializeObject(data),
             Encoding.UTF8, "application/json");
 
-            var response = client.PostAsync("https://portal.example/wp-json/v1/subscribers", content).Result;
+            var response = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
 
 
             if (response.IsSuccessStatusCode)
@@ -843,7 +842,7 @@ namespace DallaLio.Views
             {
                 Method = HttpMethod.Delete,
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
-                RequestUri = new Uri("https://portal.example/wp-json/v1/subscribers")
+                RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
             var response = client.SendAsync(httpRequestMessage).Result;
 
@@ -894,7 +893,7 @@ namespace DallaLio.Views
         {
 
 
-            var url = "https://portal.example/wp-json/v1/events-schemes/" + eid + "/related";
+            var url = App.ApiUrl + "/wp-json/v1/events-schemes/" + eid + "/related";
 
 
             HttpClient client = new HttpClient();
@@ -985,7 +984,7 @@ namespace DallaLio.Views
         /// </summary>
         public async Task<CheckSubscriptions> Checksub()
         {
-            var url = "https://portal.example/wp-json/v1/subscribers/" + SubscriberID;
+            var url = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
 
 
             HttpClient client = new HttpClient();

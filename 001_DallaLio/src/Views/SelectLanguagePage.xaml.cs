@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using DallaLio.Models;
-using DallaLio.Services;
 using System;
 using System.IO;
 using System.Net.Http;

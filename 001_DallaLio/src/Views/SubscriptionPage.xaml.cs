@@ -194,7 +194,7 @@ namespace DallaLio.Views
         /// <returns>Returns the task</returns>
         public async Task<CheckSubscriptions> Checksub()
         {
-            string apiUrl = "https://portal.example/wp-json/v1/subscribers/" + this.subscriberid;
+            string apiUrl = App.ApiUrl + "/wp-json/v1/subscribers/" + this.subscriberid;
             var client = new HttpClient();
             // Blocking on .Result runs the request synchronously, so the tags and the stored file
             // are ready before this call returns, even though the caller does not await it.
@@ -253,7 +253,7 @@ namespace DallaLio.Views
             var requestDelete = new HttpRequestMessage()
             {
                 Method = HttpMethod.Delete,
-                RequestUri = new Uri(" https://portal.example/wp-json/v1/subscribers/" + this.subscriberid + "/all"),
+                RequestUri = new Uri(" " + App.ApiUrl + "/wp-json/v1/subscribers/" + this.subscriberid + "/all"),
             };
 
             if (client.SendAsync(requestDelete).Result.IsSuccessStatusCode)
@@ -308,7 +308,7 @@ namespace DallaLio.Views
             {
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
                 Method = HttpMethod.Delete,
-                RequestUri = new Uri("https://portal.example/wp-json/v1/subscribers"),
+                RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers"),
             };
             if (client.SendAsync(requestDelete).Result.IsSuccessStatusCode)
             {
@@ -419,7 +419,7 @@ namespace DallaLio.Views
         /// <returns>Returns the data</returns>
         public async Task<SubscriptionViewModel> GetAPIDataAsync()
         {
-            var apiUrl = "https://portal.example/wp-json/v1/subscribers/" + this.subscriberid + "?format=complete";
+            var apiUrl = App.ApiUrl + "/wp-json/v1/subscribers/" + this.subscriberid + "?format=complete";
             string apiContent = string.Empty;
             var client = new HttpClient();
             HttpResponseMessage response = await client.GetAsync(apiUrl);

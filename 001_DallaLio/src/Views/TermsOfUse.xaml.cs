@@ -63,11 +63,11 @@ namespace DallaLio.Views
             }
             if (language == "en")
             {
-                staticUrl = "https://portal.example/wp-json/v1/pages/62";
+                staticUrl = App.ApiUrl + "/wp-json/v1/pages/62";
 
             }else if(language == "mt"){
 
-                staticUrl = "https://portal.example/wp-json/v1/pages/62?lang=mt";
+                staticUrl = App.ApiUrl + "/wp-json/v1/pages/62?lang=mt";
 
 
             }

@@ -1,0 +1,6 @@
+namespace DallaLio.Helpers
+{
+    public class TrimTitle
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DallaLio.Models
+{
+    public class CheckClass
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DallaLio.Models
+{
+    public class ColorModel
+    {
+        public string Color { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the ImageCircle.Forms.Plugin's CircleImage: an Image with a border colour and
+// thickness.
+using Xamarin.Forms;
+
+namespace ImageCircle.Forms.Plugin.Abstractions
+{
+    public class CircleImage : Image
+    {
+        public Color BorderColor { get; set; }
+
+        public int BorderThickness { get; set; }
+    }
+}
