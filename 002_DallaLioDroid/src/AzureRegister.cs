@@ -7,11 +7,11 @@ using Android.Util;
 
 using Firebase.Iid;
 
-using Microsoft.AppCenter.Push;
-
 using DallaLio.Helpers;
 
 using WindowsAzure.Messaging;
+
+[assembly: Xamarin.Forms.Dependency(typeof(DallaLio.Droid.AzureRegister))]
 
 namespace DallaLio.Droid
 {

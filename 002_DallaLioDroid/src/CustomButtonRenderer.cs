@@ -4,7 +4,7 @@ using Xamarin.Forms.Platform.Android;
 using DallaLio;
 using DallaLio.Droid;
 
-[assembly: ExportRenderer (typeof(Button), typeof(CustomButtonRenderer))]
+[assembly: ExportRenderer (typeof(CustomButton), typeof(CustomButtonRenderer))]
 
 namespace DallaLio.Droid
 {
@@ -14,8 +14,7 @@ namespace DallaLio.Droid
         {
             base.OnElementChanged(e);
 
-            // The renderer is exported for every Button, so a plain Button reaches here with
-            // button null and the handler throws on the first touch.
+            // The renderer is exported for CustomButton only, so the element is always one.
             var button = e.NewElement as CustomButton;
             var nativeButton = Control as Android.Widget.Button;
             // Only Down and Up are reported; Move and Cancel are ignored, so a gesture ending in

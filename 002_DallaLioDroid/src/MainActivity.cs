@@ -7,7 +7,6 @@ using WindowsAzure.Messaging;
 
 using Firebase.Messaging;
 using Android.Util;
-using Android.Gms.Common;
 using Android.Graphics;
 
 using Xamarin.Forms;

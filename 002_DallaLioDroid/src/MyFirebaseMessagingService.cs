@@ -8,11 +8,8 @@ using Android.Support.V4.App;
 using Firebase.Messaging;
 using WindowsAzure.Messaging;
 using System.Net.Http;
-using Android.Support.V4.Content;
 using static Android.Support.V4.App.NotificationCompat;
 using Android.Graphics;
-using DallaLio.Pages;
-using static Android.Provider.Telephony;
 
 namespace DallaLio.Droid
 {
