@@ -466,7 +466,12 @@ namespace Android
             var shown = new List<Line>();
             var application = Top?.Application;
             if (application?.MainPage != null)
+            {
+                var size = Plugin.XamJam.Screen.CrossScreen.Current.Size;
+                Walk(application.MainPage, new List<Line>(), "", null);
+                application.MainPage.Layout(new Rectangle(0, 0, size.Width, size.Height));
                 Walk(application.MainPage, shown, "", null);
+            }
             if (alerts.Count > 0)
             {
                 shown.Add(new Line { Text = "ALERT " + alerts[0].Title + ": " + alerts[0].Message });
@@ -489,7 +494,8 @@ namespace Android
                     }
                 });
             }
-            shown.AddRange(opened.Select(uri => new Line { Text = "OPENED " + uri }));
+            if (opened.Count > 0)
+                shown.Add(new Line { Text = "OPENED " + opened[opened.Count - 1] });
             var registration = Token == null ? null : WindowsAzure.Messaging.NotificationHub.RegistrationOf(Token);
             if (registration != null)
                 shown.Add(new Line { Text = "PUSH TAGS " + string.Join(", ", registration.Tags) });
@@ -508,7 +514,9 @@ namespace Android
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
-            void Add(string text) => shown.Add(new Line { Text = indent + text, Element = element, Row = row });
+            if (element is VisualElement shownElement)
+                shownElement.IsPlatformEnabled = true;
+            void Add(string text) => shown.Add(new Line { Text = indent + text.Replace("\r", "").Replace("\n", " / "), Element = element, Row = row });
             switch (element)
             {
                 case NavigationPage navigation:
@@ -518,7 +526,7 @@ namespace Android
                 case Label label:
                     var text = label.FormattedText?.ToString() ?? label.Text;
                     if (!string.IsNullOrEmpty(text))
-                        Add(text.Replace("\r", "").Replace("\n", " / "));
+                        Add(text);
                     return;
                 case Button button:
                     if (!renderers.TryGetValue(button, out _) && Registrar.Registered.GetHandlerForObject<IRegisterable>(button) is ButtonRenderer renderer)
@@ -543,7 +551,8 @@ namespace Android
                         Add("(loading)");
                     return;
                 case Xamarin.Forms.CarouselView carousel:
-                    Add("carousel " + string.Join(" | ", (carousel.ItemsSource ?? new object[0]).Cast<object>()));
+                    if (carousel.ItemsSource != null)
+                        Add("carousel " + string.Join(" | ", carousel.ItemsSource.Cast<object>()));
                     return;
                 case ListView list:
                     foreach (var item in list.ItemsSource ?? new object[0])
@@ -564,12 +573,13 @@ namespace Android
                         scrollers.Add(scroll, null);
                         scroll.ScrollToRequested += (s, e) =>
                         {
-                            scroll.SetScrolledPosition(Math.Max(0, e.ScrollX), Math.Max(0, e.ScrollY));
+                            scroll.SetScrolledPosition(Math.Clamp(e.ScrollX, 0, Math.Max(0, scroll.ContentSize.Width - scroll.Width)),
+                                Math.Clamp(e.ScrollY, 0, Math.Max(0, scroll.ContentSize.Height - scroll.Height)));
                             scroll.SendScrollFinished();
                         };
                     }
                     if (scroll.ScrollX > 0 || scroll.ScrollY > 0)
-                        Add("(scrolled to " + scroll.ScrollX + ", " + scroll.ScrollY + ")");
+                        Add("(scrolled to " + scroll.ScrollX + ", " + scroll.ScrollY + " of " + scroll.ContentSize.Width + " x " + scroll.ContentSize.Height + ")");
                     break;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())

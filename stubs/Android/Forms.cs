@@ -88,7 +88,15 @@ namespace Xamarin.Forms
 
             public void QuitApplication() => AndroidDevice.Current.Quit();
 
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(40, 20));
+            /// <summary>
+            /// Text takes 7 units a character on a 20-unit line; anything else 40 square.
+            /// </summary>
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+            {
+                var text = (view as Label)?.Text ?? (view as Button)?.Text;
+                var size = text == null ? new Size(40, 40) : new Size(Math.Min(text.Length * 7, widthConstraint), 20 * Math.Ceiling(text.Length * 7 / Math.Max(widthConstraint, 7)));
+                return new SizeRequest(size);
+            }
         }
 
         /// <summary>

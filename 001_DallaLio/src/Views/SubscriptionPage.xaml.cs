@@ -365,10 +365,7 @@ namespace DallaLio.Views
                 this.NetworkErrorLabel.IsVisible = false;
                 // The unsubscribe-all button is shown only when there are two or more
                 // subscriptions; a single one is removed with its own row button.
-                if (categoryList.Data.Count > 1)
-                {
-                    this.unsubscribeall.IsVisible = true;
-                }
+                this.unsubscribeall.IsVisible = categoryList.Data.Count > 1;
             }
 
             foreach (var objJsonModel in categoryList.Data)
