@@ -350,6 +350,13 @@ namespace Android
         /// </summary>
         public string Command(string command) => Invoke(() =>
         {
+            var reply = Carry(command);
+            Refresh();
+            return reply;
+        });
+
+        string Carry(string command)
+        {
             var words = command.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
                 return null;
@@ -383,7 +390,7 @@ namespace Android
                     return null;
             }
             return "Commands: tap N, type N TEXT, back, push TITLE | MESSAGE, offline, online, quit";
-        });
+        }
 
         Line Find(int n) => n >= 1 && n <= lines.Count ? lines[n - 1] : null;
 

@@ -57,6 +57,31 @@ namespace DallaLio.Tests
             Assert.True(reply == null, reply);
         }
 
+        /// <summary>
+        /// The number of the first line after the line holding the anchor that holds the text.
+        /// </summary>
+        public int LineAfter(string anchor, string text)
+        {
+            See(anchor);
+            return Screen.SkipWhile(l => !l.Contains(anchor)).Select(l => int.Parse(l.Trim().Split(' ')[0]))
+                .First(n => Screen[n - 1].Contains(text));
+        }
+
+        /// <summary>
+        /// Shows a page the way a caller of it would: pushed on the app's navigation.
+        /// </summary>
+        public void Open(Func<Xamarin.Forms.Page> page) =>
+            Device.Invoke(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(page()));
+
+        /// <summary>
+        /// The push tags the hub holds for this device.
+        /// </summary>
+        public IReadOnlyList<string> Tags => WindowsAzure.Messaging.NotificationHub.RegistrationOf(Device.Token)?.Tags ?? new string[0];
+
+        public void Subscribe(string type, string id) =>
+            Assert.True(new HttpClient().PostAsync(Api + "/wp-json/v1/subscribers",
+                new StringContent("{\"type\":\"" + type + "\",\"id\":\"" + id + "\",\"subscriber_id\":\"" + Device.AndroidId + "\"}")).Result.IsSuccessStatusCode);
+
         public string AppFile(string name) => Path.Combine(Device.AppDataFolder, name);
 
         /// <summary>
