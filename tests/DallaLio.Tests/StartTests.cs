@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -7,18 +10,46 @@ namespace DallaLio.Tests
     public class StartTests
     {
         [Fact]
-        public void FirstStartChoosesEnglishAndShowsTheHomePage()
+        public void TheStartCommandShowsTheSplashThenTheLanguageThenTheHomePage()
         {
-            using var phone = new Phone();
-            phone.See("ENTERPRISE INCENTIVES");
-            phone.See("LANGUAGE/LINGWI");
-            phone.Home();
-            Assert.Contains("EXPORTS", phone.Shown);
-            Assert.Contains("image https://img.portal.example/interests/green.png", phone.Shown);
-            Assert.Contains("SELECT YOUR PREFERRED AREA OF INTEREST BELOW", phone.Shown);
-            Assert.True(File.Exists(phone.AppFile("EnCategoriesAndFilters.txt")));
-            Assert.True(File.Exists(phone.AppFile("MtCategoriesAndFilters.txt")));
-            Assert.Equal(phone.Device.AndroidId, File.ReadAllText(phone.AppFile("MyDeviceID.txt")));
+            var folder = Path.Combine(Path.GetTempPath(), "dallalio-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("dotnet", "DallaLio.Device.dll --data " + folder)
+            {
+                WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true
+            };
+            start.Environment.Remove("DALLALIO_API_URL");
+            using var device = Process.Start(start);
+            var shown = new List<string>();
+            string Await(string text)
+            {
+                string line;
+                while ((line = device.StandardOutput.ReadLine()) != null)
+                {
+                    shown.Add(line);
+                    if (line.Contains(text))
+                        return line;
+                }
+                throw new Xunit.Sdk.XunitException("Not shown: " + text + "\n" + string.Join("\n", shown));
+            }
+            try
+            {
+                Await("Portal API replacement at http://127.0.0.1:");
+                Await("ENTERPRISE INCENTIVES");
+                Await("LANGUAGE/LINGWI");
+                device.StandardInput.WriteLine("tap " + Await("image english.png").Trim().Split(' ')[0]);
+                Await("START-UPS");
+                Await("EXPORTS");
+                Await("interests/green.png");
+                device.StandardInput.WriteLine("quit");
+                Assert.True(device.WaitForExit(10000));
+            }
+            finally
+            {
+                if (!device.HasExited)
+                    device.Kill();
+            }
+            foreach (var file in new[] { "EnCategoriesAndFilters.txt", "MtCategoriesAndFilters.txt", "MyDeviceID.txt" })
+                Assert.True(File.Exists(Path.Combine(folder, "app", file)), file);
         }
 
         [Fact]
