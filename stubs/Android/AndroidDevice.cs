@@ -37,6 +37,7 @@ namespace Android
         readonly ConditionalWeakTable<Button, ButtonRenderer> renderers = new ConditionalWeakTable<Button, ButtonRenderer>();
         readonly ConditionalWeakTable<ScrollView, object> scrollers = new ConditionalWeakTable<ScrollView, object>();
         readonly ConditionalWeakTable<NavigationPage, object> navigators = new ConditionalWeakTable<NavigationPage, object>();
+        readonly ConditionalWeakTable<Page, object> platformed = new ConditionalWeakTable<Page, object>();
         Thread mainThread;
         List<Line> lines = new List<Line>();
 
@@ -249,8 +250,9 @@ namespace Android
         public void StartActivity(Intent intent) => Post(() =>
         {
             var previous = Top;
-            if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && activities.Any(a => a.Activity.GetType() == intent.Component))
-                activities.RemoveRange(activities.FindIndex(a => a.Activity.GetType() == intent.Component), activities.Count - activities.FindIndex(a => a.Activity.GetType() == intent.Component));
+            var cleared = intent.Flags.HasFlag(ActivityFlags.ClearTop) ? activities.FindIndex(a => a.Activity.GetType() == intent.Component) : -1;
+            if (cleared >= 0)
+                activities.RemoveRange(cleared, activities.Count - cleared);
             else if (previous != null && previous.Activity.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
                 activities.Remove(previous);
             (previous?.Application?.MainPage)?.SendDisappearing();
@@ -327,9 +329,20 @@ namespace Android
 
         void Appear(Page page)
         {
-            page.IsPlatformEnabled = true;
-            if (page is NavigationPage navigation)
-                navigation.CurrentPage.IsPlatformEnabled = true;
+            if (!platformed.TryGetValue(page, out _))
+            {
+                // The page and all that is or comes into it have a platform, so that alerts reach
+                // the device and views measure themselves.
+                platformed.Add(page, null);
+                page.IsPlatformEnabled = true;
+                foreach (var element in ((IElementController)page).Descendants().OfType<VisualElement>())
+                    element.IsPlatformEnabled = true;
+                page.DescendantAdded += (s, e) =>
+                {
+                    if (e.Element is VisualElement visual)
+                        visual.IsPlatformEnabled = true;
+                };
+            }
             page.SendAppearing();
         }
 
@@ -475,7 +488,6 @@ namespace Android
             if (application?.MainPage != null)
             {
                 var size = Plugin.XamJam.Screen.CrossScreen.Current.Size;
-                Walk(application.MainPage, new List<Line>(), "", null);
                 application.MainPage.Layout(new Rectangle(0, 0, size.Width, size.Height));
                 Walk(application.MainPage, shown, "", null);
             }
@@ -521,8 +533,6 @@ namespace Android
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
-            if (element is VisualElement shownElement)
-                shownElement.IsPlatformEnabled = true;
             void Add(string text) => shown.Add(new Line { Text = indent + text.Replace("\r", "").Replace("\n", " / "), Element = element, Row = row });
             switch (element)
             {

@@ -174,15 +174,20 @@ namespace DallaLio.Server
                 || p["categories"].AsArray().Any(c => Has(post, "categories", (int)c))), "en");
         }
 
-        List<(string Type, string Id)> Of(string subscriber)
+        /// <summary>
+        /// The subscriber's entry of a state map, made empty on first use.
+        /// </summary>
+        static T Entry<T>(Dictionary<string, T> map, string subscriber) where T : new()
         {
-            lock (subscriptions)
+            lock (map)
             {
-                if (!subscriptions.TryGetValue(subscriber, out var list))
-                    subscriptions[subscriber] = list = new();
-                return list;
+                if (!map.TryGetValue(subscriber, out var entry))
+                    map[subscriber] = entry = new();
+                return entry;
             }
         }
+
+        List<(string Type, string Id)> Of(string subscriber) => Entry(subscriptions, subscriber);
 
         public JsonObject Subscriptions(string subscriber)
         {
@@ -246,21 +251,11 @@ namespace DallaLio.Server
             }
         }
 
-        HashSet<int> SetOf(Dictionary<string, HashSet<int>> sets, string subscriber)
-        {
-            lock (sets)
-            {
-                if (!sets.TryGetValue(subscriber, out var set))
-                    sets[subscriber] = set = new();
-                return set;
-            }
-        }
-
         public List<JsonObject> Notifications(string subscriber)
         {
             var tags = Of(subscriber).Select(s => s.Type + "_" + s.Id).Append("user_").ToHashSet();
-            var readSet = SetOf(read, subscriber);
-            var clearedSet = SetOf(cleared, subscriber);
+            var readSet = Entry(read, subscriber);
+            var clearedSet = Entry(cleared, subscriber);
             return All("notifications")
                 .Where(n => tags.Contains((string)n["tag"]) && !clearedSet.Contains(Id(n)))
                 .OrderByDescending(n => (string)n["date"])
@@ -274,14 +269,14 @@ namespace DallaLio.Server
         public int MarkRead(string subscriber)
         {
             var ids = Notifications(subscriber ?? "").Select(n => (int)n["id"]).ToList();
-            SetOf(read, subscriber ?? "").UnionWith(ids);
+            Entry(read, subscriber ?? "").UnionWith(ids);
             return ids.Count;
         }
 
         public int Clear(string subscriber)
         {
             var ids = Notifications(subscriber).Select(n => (int)n["id"]).ToList();
-            SetOf(cleared, subscriber).UnionWith(ids);
+            Entry(cleared, subscriber).UnionWith(ids);
             return ids.Count;
         }
     }
