@@ -41,8 +41,8 @@ namespace DallaLio.Droid
         {
             var sub = new Subscription();
 
-            // Forms.Context is only set after Forms.Init has run in an activity.
-            var user_uuid = Android.Provider.Settings.Secure.GetString(Forms.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+            // The service's own ContentResolver, so this also runs before any activity has started.
+            var user_uuid = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
             var service_result = sub.Subscribe(user_uuid);
 

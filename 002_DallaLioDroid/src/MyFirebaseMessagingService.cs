@@ -24,10 +24,10 @@ namespace DallaLio.Droid
             Log.Debug(TAG, "From: " + message.From);
 
 
-            // The Data indexer throws if "message" or "title" is missing, so a payload without
-            // either key never reaches the empty check.
-            string messageBody = message.Data["message"];
-            string messageTitle = message.Data["title"];
+            // A missing "message" or "title" key leaves that value null, so a payload without a
+            // body is dropped by the empty check.
+            message.Data.TryGetValue("message", out string messageBody);
+            message.Data.TryGetValue("title", out string messageTitle);
 
             // Blank bodies are dropped; a blank title is still shown.
             if (string.IsNullOrWhiteSpace(messageBody) )
@@ -52,9 +52,9 @@ namespace DallaLio.Droid
             intent.AddFlags(ActivityFlags.ClearTop);
 
             Random rnd = new Random();
-            // The request code is in 1..99; two live notifications with the same code share one
-            // PendingIntent, and the later extras can replace the earlier ones.
-            int notificationId = rnd.Next(1, 100);
+            // Each notification draws its own request code, so it gets a PendingIntent of its own
+            // that keeps its own extras.
+            int notificationId = rnd.Next(1, int.MaxValue);
             // OneShot makes the tap intent usable once.
             PendingIntent resultPendingIntent = PendingIntent.GetActivity(this, notificationId, resultIntent, PendingIntentFlags.OneShot);
             Random random = new Random();

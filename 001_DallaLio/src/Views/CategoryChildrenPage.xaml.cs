@@ -75,9 +75,9 @@ namespace DallaLio.Views
 
                 if (!System.IO.File.Exists(path))
                 {
-                    // This placeholder id is used in the subscriber URLs and request bodies when
-                    // no device id file exists yet.
-                    SubscriberID = "0000";
+                    // With no device id file yet there is no subscriber of this device's own, so
+                    // the button is hidden.
+                    subscribe.IsVisible = false;
                 }
                 else
                 {
@@ -137,7 +137,7 @@ namespace DallaLio.Views
                 backarrow.WidthRequest = 40;
             }
             indexer = index;
-            filterdata = new List<int>();
+            filterdata = filter;
             Filtered_Posts = new List<Post>();
             CategoryArrayList = new List<Category>();
             FilterArrayList = new List<Filter>();
@@ -290,7 +290,7 @@ namespace DallaLio.Views
                     var totalscroll = tempscroll + tempa;
                     // On iOS a forward step that would overshoot the content is clamped to the
                     // remaining width. This avoids scrolling past the last tile.
-                    double val1 = checkifgreater - totalscroll - tempa;
+                    double val1 = checkifgreater - totalscroll;
                     if (val1 <= 0)
                     {
                         var temp = checkifgreater - totalscroll;
@@ -784,7 +784,7 @@ namespace DallaLio.Views
             }
         }
 
-        private void register_Clicked(object sender, EventArgs e)
+        private async void register_Clicked(object sender, EventArgs e)
         {
 
             EventSubscription data = new EventSubscription
@@ -802,13 +802,13 @@ namespace DallaLio.Views
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        RegisterDevice(data);
+                        await RegisterDevice(data);
                         // Register uses the RegisteredTags list as it stands now. Checksub()
                         // rebuilds that list inside RegisterDevice, which runs before this call.
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
-                        RegisterDevice(data);
+                        await RegisterDevice(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                 }
@@ -820,11 +820,11 @@ namespace DallaLio.Views
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        UnSubscribeEvent(data);
+                        await UnSubscribeEvent(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
-                        UnSubscribeEvent(data);
+                        await UnSubscribeEvent(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                 }
@@ -833,17 +833,26 @@ namespace DallaLio.Views
 
         }
 
-        public void RegisterDevice(EventSubscription data)
+        public async Task RegisterDevice(EventSubscription data)
         {
             var httpClient = new HttpClient();
             var httpContent = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            // .Result blocks the UI thread until the POST completes.
-            var response = httpClient.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", httpContent).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await httpClient.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", httpContent);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
-                var responseMsg = response.Content.ReadAsStringAsync().Result;
+                var responseMsg = await response.Content.ReadAsStringAsync();
                 ContactViewModel ResponseList = JsonConvert.DeserializeObject<ContactViewModel>(responseMsg);
                 BindValues(ResponseList);
 
@@ -869,12 +878,12 @@ namespace DallaLio.Views
                 }
                 // Refreshes the tag list and rewrites Subscribes.txt, so later pages and the push
                 // registration see the new subscription.
-                Checksub().Wait();
+                await Checksub();
 
             }
             else
             {
-                var responseMsg = response.Content.ReadAsStringAsync().Result;
+                var responseMsg = await response.Content.ReadAsStringAsync();
                 ContactViewModel ResponseList = JsonConvert.DeserializeObject<ContactViewModel>(responseMsg);
                 // On failure, the server's Data field is shown to the user as the error message.
                 string response1 = BindValues(ResponseList);
@@ -888,7 +897,7 @@ namespace DallaLio.Views
             return ResponseList.Data;
         }
 
-        public void UnSubscribeEvent(EventSubscription data)
+        public async Task UnSubscribeEvent(EventSubscription data)
         {
 
             var httpClient = new HttpClient();
@@ -900,7 +909,17 @@ namespace DallaLio.Views
                 Method = HttpMethod.Delete,
                 RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
-            var response = httpClient.SendAsync(requestObj).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await httpClient.SendAsync(requestObj);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
 
             if (response.IsSuccessStatusCode)
@@ -924,7 +943,7 @@ namespace DallaLio.Views
                 {
                     subscribe.Text = "ABBONA";
                 }
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
@@ -933,17 +952,25 @@ namespace DallaLio.Views
         }
 
         /// <summary>
-        /// This refreshes the cached subscriptions and the tag list. It always returns null, and it
-        /// blocks on .Result even though it is marked async.
+        /// This refreshes the cached subscriptions and the tag list. It always returns null; a
+        /// network failure leaves them as they were.
         /// </summary>
         public async Task<CheckSubscriptions> Checksub()
         {
             string _baseUri = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
             var httpClient = new HttpClient();
-            var response = httpClient.GetAsync(_baseUri).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await httpClient.GetAsync(_baseUri);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
             if (response.IsSuccessStatusCode)
             {
-                var responseMsg = response.Content.ReadAsStringAsync().Result;
+                var responseMsg = await response.Content.ReadAsStringAsync();
                 CheckSubscriptions ResponseList = JsonConvert.DeserializeObject<CheckSubscriptions>(responseMsg);
                 CreateTagList(ResponseList);
                 var pathToFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");

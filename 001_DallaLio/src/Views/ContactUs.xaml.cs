@@ -49,7 +49,7 @@ namespace DallaLio.Views
             backarrow.GestureRecognizers.Add(BackImg_tap);
         }
 
-        void  Button_Clicked(object sender, EventArgs e)  
+        async void  Button_Clicked(object sender, EventArgs e)  
         {
             // Only null counts as missing, so a field holding spaces passes. The fields are reset
             // to null after a send, so an untouched form fails here.
@@ -84,26 +84,35 @@ namespace DallaLio.Views
             contactUs.subject = MessageSubject.Text;
             contactUs.message = MessageBoby.Text;
 
-            SaveContact(contactUs);
+            await SaveContact(contactUs);
             
         }
 
 
-        public void SaveContact(ContactUsDto data)
+        public async System.Threading.Tasks.Task SaveContact(ContactUsDto data)
         {
             HttpClient client = new HttpClient();
             
             var output = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            // .Result blocks the calling thread until the POST completes. A network failure throws
-            // here, and a non-success status shows nothing to the user.
-            System.Net.Http.HttpResponseMessage response = client.PostAsync(App.ApiUrl + "/wp-json/v1/contact", output).Result;
+            // A network failure or a non-success status tells the user that the message was not
+            // sent, and the form keeps the input.
+            System.Net.Http.HttpResponseMessage response;
+            try
+            {
+                response = await client.PostAsync(App.ApiUrl + "/wp-json/v1/contact", output);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
 
 
             if (response.IsSuccessStatusCode)
             {
-                var content = response.Content.ReadAsStringAsync().Result;
+                var content = await response.Content.ReadAsStringAsync();
                 
                 // The body must parse as a ContactViewModel. If it parses to null, BindValues
                 // throws.
@@ -119,6 +128,10 @@ namespace DallaLio.Views
                 Email.Text = null;
                 MessageSubject.Text = null;
                 MessageBoby.Text = null;
+            }
+            else
+            {
+                DisplayAlert("ERROR", "Your message was not sent, please try again", "Ok");
             }
         }
 

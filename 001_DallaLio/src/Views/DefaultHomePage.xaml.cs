@@ -273,7 +273,7 @@ namespace DallaLio.Views
                     double value1 = (widthvalue * gridunitwidth) + gridspace;
                     double totalwidth = totalgridwidth;
                     double value2 = val + value1;
-                    double difference = totalwidth - value2 - val;
+                    double difference = totalwidth - value2;
                     if (difference <= 0)
                     {
                         double valuewidth = totalwidth - value2 - 10;
@@ -818,7 +818,16 @@ namespace DallaLio.Views
             string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1&lang=mt" ;
 
             HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.GetAsync(url);
+            HttpResponseMessage response;
+            try
+            {
+                response = await httpClient.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                // GetEnApiData, called beside this one, shows the network failure.
+                return null;
+            }
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
@@ -867,7 +876,17 @@ namespace DallaLio.Views
             string url = App.ApiUrl + "/wp-json/v1/taxonomies?with_post=1";
 
             HttpClient httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.GetAsync(url);
+            HttpResponseMessage response;
+            try
+            {
+                response = await httpClient.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                // The constructor does not await this call, so a network failure is shown here.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return null;
+            }
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();

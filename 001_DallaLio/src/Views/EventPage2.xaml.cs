@@ -48,7 +48,17 @@ namespace DallaLio.Views
 		{
             var baseUrl = App.ApiUrl + "/wp-json/wp/v2/events_schemes/categories";
 			var httpClient = new HttpClient();
-			var response = await httpClient.GetAsync(baseUrl);
+			HttpResponseMessage response;
+			try
+			{
+				response = await httpClient.GetAsync(baseUrl);
+			}
+			catch (Exception)
+			{
+				// The constructor does not await this call, so a network failure is shown here.
+				await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+				return null;
+			}
 
 			if (response.IsSuccessStatusCode)
 			{

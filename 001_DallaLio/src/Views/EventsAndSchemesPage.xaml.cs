@@ -198,8 +198,8 @@ namespace DallaLio.Views
 
             }
             // Offline, the subscribe button is hidden and no subscription state is read. Online,
-            // the stored subscriptions file sets the button label and the tag list. "0000" is the
-            // subscriber id used when no device id file exists yet.
+            // the stored subscriptions file sets the button label and the tag list. With no device
+            // id file yet there is no subscriber of this device's own, so the button is hidden.
             if (!CrossConnectivity.Current.IsConnected)
             {
                 subscribe.IsVisible = false;
@@ -209,7 +209,7 @@ namespace DallaLio.Views
                 var deviceid = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt");
                 if (!File.Exists(deviceid))
                 {
-                    SubscriberID = "0000";
+                    subscribe.IsVisible = false;
                 }
                 else
                 {
@@ -586,6 +586,7 @@ namespace DallaLio.Views
                     }
                 }
                 FiltergridLayout.Children.Add(filter, i, 0);
+                FiltergridLayout.Children.Add(filterlabel, i, 0);
                 FiltergridLayout.Children.Add(cachedImage, i, 0);
 
                 filterclick = new TapGestureRecognizer();
@@ -649,8 +650,8 @@ namespace DallaLio.Views
 
         /// <summary>
         /// Fetches this device's subscriptions and rewrites Subscribes.txt and RegisteredTags from
-        /// them. It blocks on .Result and always returns null, so callers rely on these side
-        /// effects only.
+        /// them. It always returns null, so callers rely on these side effects only; a network
+        /// failure leaves them as they were.
         /// </summary>
         public async Task<CheckSubscriptions> Checksub()
         {
@@ -658,10 +659,18 @@ namespace DallaLio.Views
 
 
             HttpClient client1 = new HttpClient();
-            var httpResponseMessage = client1.GetAsync(contentTagToBeRequested).Result;
+            HttpResponseMessage httpResponseMessage;
+            try
+            {
+                httpResponseMessage = await client1.GetAsync(contentTagToBeRequested);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
             if (httpResponseMessage.IsSuccessStatusCode)
             {
-                var resultString = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var resultString = await httpResponseMessage.Content.ReadAsStringAsync();
                 var tagsData = JsonConvert.DeserializeObject<CheckSubscriptions>(resultString);
                 CreateTagList(tagsData);
                 var tofile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
@@ -710,15 +719,25 @@ namespace DallaLio.Views
         /// unsubscribe, and the stored subscriptions and tags are refreshed through Checksub. On
         /// failure the server's Data text is shown as it is.
         /// </summary>
-        public void RegisterDevice(EventSubscription data)
+        public async Task RegisterDevice(EventSubscription data)
         {
             HttpClient client = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            var httpResponseMessage = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
+            HttpResponseMessage httpResponseMessage;
+            try
+            {
+                httpResponseMessage = await client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
             if (httpResponseMessage.IsSuccessStatusCode)
             {
-                var resultString = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var resultString = await httpResponseMessage.Content.ReadAsStringAsync();
                 var tagsData = JsonConvert.DeserializeObject<ContactViewModel>(resultString);
                 BindReplyValues(tagsData);
                 var Lang = (string)Application.Current.Properties["CYVOVAN_Language"];
@@ -742,11 +761,11 @@ namespace DallaLio.Views
                     subscribe.Text = "ISSEGWIX";
                     IsIDSubscribed = 1;
                 }
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
-                var resultString = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                var resultString = await httpResponseMessage.Content.ReadAsStringAsync();
                 var tagsData = JsonConvert.DeserializeObject<ContactViewModel>(resultString);
                 var result = BindReplyValues(tagsData);
                 DisplayAlert("Message", result, "Ok");
@@ -759,7 +778,7 @@ namespace DallaLio.Views
         /// The delete request carries the same JSON body as subscribe. On success the button flips
         /// back and the stored subscriptions are refreshed.
         /// </summary>
-        public void UnSubscribeEvent(Models.EventSubscription data)
+        public async Task UnSubscribeEvent(Models.EventSubscription data)
         {
             HttpClient client = new HttpClient();
 
@@ -771,7 +790,17 @@ namespace DallaLio.Views
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
             };
 
-            var httpResponseMessage = client.SendAsync(request).Result;
+            HttpResponseMessage httpResponseMessage;
+            try
+            {
+                httpResponseMessage = await client.SendAsync(request);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
             if (httpResponseMessage.IsSuccessStatusCode)
             {
                 var Lang2 = (string)Application.Current.Properties["CYVOVAN_Language"];
@@ -794,7 +823,7 @@ namespace DallaLio.Views
                 {
                     subscribe.Text = "ABBONA";
                 }
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
@@ -825,8 +854,7 @@ namespace DallaLio.Views
                     double totalgridw2 = totalgridwidth;
                     double n_pos = (cu_pos1 + shift2);
                     var n = totalgridw2 - n_pos;
-                    var n1 = n - cu_pos1;
-                    if (n1 <= 0)
+                    if (n <= 0)
                     {
                         var n2 = totalgridw2 - n_pos;
                         myScrollView.ScrollToAsync(myScrollView.ScrollX + n2 + gridspace, 0, true);
@@ -892,7 +920,7 @@ namespace DallaLio.Views
         /// IsIDSubscribed chooses between subscribe and unsubscribe. On iOS and Android the push
         /// registration is then run with RegisteredTags. On UWP neither step is taken.
         /// </summary>
-        private void subscribe_Clicked(object sender, EventArgs e)
+        private async void subscribe_Clicked(object sender, EventArgs e)
         {
             var details = new EventSubscription
             {
@@ -906,11 +934,11 @@ namespace DallaLio.Views
                 {
 
                     case Device.iOS:
-                        RegisterDevice(details);
+                        await RegisterDevice(details);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
-                        RegisterDevice(details);
+                        await RegisterDevice(details);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
 
@@ -926,12 +954,12 @@ namespace DallaLio.Views
                 {
 
                     case Device.iOS:
-                        UnSubscribeEvent(details);
+                        await UnSubscribeEvent(details);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
 
                     case Device.Android:
-                        UnSubscribeEvent(details);
+                        await UnSubscribeEvent(details);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
 

@@ -90,11 +90,12 @@ namespace DallaLio.Views
 
             if (CrossConnectivity.Current.IsConnected)
             {
-                // Without a stored device ID, the fixed subscriber ID is used. Either way, the
-                // cached Subscribes.txt decides the button state and the tags.
+                // Without a stored device ID there is no subscriber of this device's own, so the
+                // button is hidden. Either way, the cached Subscribes.txt decides the button state
+                // and the tags.
                 if (!File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt")))
                 {
-                    SubscriberID = "1005400";
+                    subscribe.IsVisible = false;
                     var FavJsonpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
 
                     if (File.Exists(FavJsonpath))
@@ -245,7 +246,7 @@ namespace DallaLio.Views
         /// IsIDSubscribed decides the direction: 0 subscribes and anything else unsubscribes. On
         /// UWP the click does nothing.
         /// </summary>
-        private void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         { 
             EventSubscription data = new EventSubscription
             {
@@ -261,14 +262,14 @@ namespace DallaLio.Views
                 switch (platform)
                 {
                     case "iOS":
-                        SubscribeEvent(data);
-                        // SubscribeEvent blocks until the request and the Checksub refresh finish.
+                        await SubscribeEvent(data);
+                        // SubscribeEvent is awaited until the request and the Checksub refresh finish.
                         // On success, RegisteredTags already reflects the new server state when
                         // Register runs. On failure, the previous tags are re-registered.
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case "Android":
-                        SubscribeEvent(data);
+                        await SubscribeEvent(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case "UWP":
@@ -281,11 +282,11 @@ namespace DallaLio.Views
                 switch (platform)
                 {
                     case "iOS":
-                        UnSubscribeEvent(data);
+                        await UnSubscribeEvent(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case "Android":
-                        UnSubscribeEvent(data);
+                        await UnSubscribeEvent(data);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case "UWP":
@@ -295,21 +296,29 @@ namespace DallaLio.Views
         }
 
 
-        public void SubscribeEvent(EventSubscription data)
+        public async System.Threading.Tasks.Task SubscribeEvent(EventSubscription data)
         {
             var client = new System.Net.Http.HttpClient();
             var content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
             string url = App.ApiUrl + "/wp-json/v1/subscribers";
-            // .Result blocks the calling UI thread until the server answers. A network exception
-            // propagates out of the click handler.
-            var response = client.PostAsync(url, content).Result;
+            System.Net.Http.HttpResponseMessage response;
+            try
+            {
+                response = await client.PostAsync(url, content);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
                 var ResponseDetails = response.Content.ReadAsStringAsync();
                 // The response body's Data string is the message shown on failure. Here it is read
                 // but not shown.
-                ContactViewModel datas = JsonConvert.DeserializeObject<ContactViewModel>(ResponseDetails.Result);
+                ContactViewModel datas = JsonConvert.DeserializeObject<ContactViewModel>(await ResponseDetails);
                 var Value = BindValues(datas);
 
                 String language = (String)Xamarin.Forms.Application.Current.Properties["CYVOVAN_Language"];
@@ -336,19 +345,19 @@ namespace DallaLio.Views
 
                 // This waits for the server's current subscription list, which rewrites
                 // Subscribes.txt and RegisteredTags before the caller registers tags.
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
                 var ResponseDetails = response.Content.ReadAsStringAsync();
-                ContactViewModel datas = JsonConvert.DeserializeObject<ContactViewModel>(ResponseDetails.Result);
+                ContactViewModel datas = JsonConvert.DeserializeObject<ContactViewModel>(await ResponseDetails);
                 var Value = BindValues(datas);
                 DisplayAlert("MESSAGE", Value, "OK");
             }
 
         }
 
-        public void UnSubscribeEvent(EventSubscription data)
+        public async System.Threading.Tasks.Task UnSubscribeEvent(EventSubscription data)
         {
             var client = new System.Net.Http.HttpClient();
 
@@ -362,7 +371,17 @@ namespace DallaLio.Views
             };
 
 
-            var response = client.SendAsync(request).Result;
+            System.Net.Http.HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(request);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
             if (response.IsSuccessStatusCode)
             {
                 String language = (String)Xamarin.Forms.Application.Current.Properties["CYVOVAN_Language"];
@@ -386,7 +405,7 @@ namespace DallaLio.Views
                     subscribe.Text = "ABBONA";
                 }
 
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
@@ -403,18 +422,26 @@ namespace DallaLio.Views
         }
 
         /// <summary>
-        /// This returns null on both paths, so callers use only its side effects. A non-success
-        /// status leaves the tags and the cached file untouched.
+        /// This returns null on every path, so callers use only its side effects. A non-success
+        /// status or a network failure leaves the tags and the cached file untouched.
         /// </summary>
         public async System.Threading.Tasks.Task<CheckSubscriptions> Checksub()
         {
             string url = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID;
             var client = new System.Net.Http.HttpClient();
-            var response = client.GetAsync(url).Result;
+            System.Net.Http.HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
 
             if (response.IsSuccessStatusCode)
             {
-                var ResponseDetails = response.Content.ReadAsStringAsync().Result;
+                var ResponseDetails = await response.Content.ReadAsStringAsync();
                 CheckSubscriptions data = JsonConvert.DeserializeObject<CheckSubscriptions>(ResponseDetails);
                 CreateTagList(data);
                 // The file is written after the tags are rebuilt. A deserialization failure above

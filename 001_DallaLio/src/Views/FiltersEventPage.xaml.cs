@@ -65,9 +65,9 @@ namespace DallaLio.Views
             {
                 if (!File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt")))
                 {
-                    // Without a stored device ID, a fixed subscriber ID is used for the web
-                    // service requests and the subscription lookup.
-                    SubscriberID = "1005400";
+                    // Without a stored device ID there is no subscriber of this device's own, so
+                    // the button is hidden.
+                    this.subscribe.IsVisible = false;
                     string folderPath11 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
                     if (File.Exists(folderPath11))
                     {
@@ -198,7 +198,7 @@ namespace DallaLio.Views
             this.ListView.ItemsSource = this.SubcategoryList;
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         {
             EventSubscription subscriptionData = new EventSubscription
             {
@@ -214,14 +214,14 @@ namespace DallaLio.Views
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        SubscribeEvent(subscriptionData);
+                        await SubscribeEvent(subscriptionData);
                         // Registration runs after SubscribeEvent, so it uses the tags Checksub
                         // rebuilt on success. If the request failed, the previous tags are
                         // registered again.
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
-                        SubscribeEvent(subscriptionData);
+                        await SubscribeEvent(subscriptionData);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
 
@@ -236,11 +236,11 @@ namespace DallaLio.Views
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        UnSubscribeEvent(subscriptionData);
+                        await UnSubscribeEvent(subscriptionData);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
-                        UnSubscribeEvent(subscriptionData);
+                        await UnSubscribeEvent(subscriptionData);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
 
@@ -253,15 +253,25 @@ namespace DallaLio.Views
 
         }
 
-        public void SubscribeEvent(EventSubscription data)
+        public async Task SubscribeEvent(EventSubscription data)
         {
             var client = new HttpClient();
             var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
-            var response = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
-                var jsonData = (response.Content.ReadAsStringAsync().Result);
+                var jsonData = (await response.Content.ReadAsStringAsync());
                 ContactViewModel apiResponse = JsonConvert.DeserializeObject<ContactViewModel>(jsonData);
                // The returned text is not used on success; only the alert and state changes below
                // matter.
@@ -289,11 +299,11 @@ namespace DallaLio.Views
                 }
                 // Refreshes Subscribes.txt and RegisteredTags from the service, so the caller
                 // registers up-to-date tags and the next page opened reads the new state.
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
-                var jsonData = (response.Content.ReadAsStringAsync().Result);
+                var jsonData = (await response.Content.ReadAsStringAsync());
                 ContactViewModel apiResponse = JsonConvert.DeserializeObject<ContactViewModel>(jsonData);
                 // On failure, the service's Data text is shown to the user as the message.
                 var ContactStatus = BindValues(apiResponse);
@@ -301,7 +311,7 @@ namespace DallaLio.Views
             }
         }
 
-        public void UnSubscribeEvent(EventSubscription data)
+        public async Task UnSubscribeEvent(EventSubscription data)
         {
             var client = new HttpClient();
             var req = new HttpRequestMessage
@@ -310,7 +320,17 @@ namespace DallaLio.Views
                 Method = HttpMethod.Delete,
                 RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
-            var response = client.SendAsync(req).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(req);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
@@ -336,7 +356,7 @@ namespace DallaLio.Views
                     subscribe.Text = "ABBONA";
                 }
                 // Same refresh as after subscribing, so the stored file and tags drop this area.
-                Checksub().Wait();
+                await Checksub();
 
             }
             else
@@ -421,19 +441,27 @@ namespace DallaLio.Views
             var url = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID + "";
 
             var client = new HttpClient();
-            var response = client.GetAsync(url).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
             if (response.IsSuccessStatusCode)
             {
 
 
-                var jsonData = response.Content.ReadAsStringAsync().Result;
+                var jsonData = await response.Content.ReadAsStringAsync();
                 CheckSubscriptions apiResponse = JsonConvert.DeserializeObject<CheckSubscriptions>(jsonData);
                 CreateTagList(apiResponse);
 
                 string json = jsonData;
                 var path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
                 // Subscribes.txt is overwritten only when the lookup succeeds, so a failed request
-                // keeps the last stored subscriptions.
+                // or a network failure keeps the last stored subscriptions.
                 File.WriteAllText(path, json);
             }
             // Always returns null; callers rely on the side effects (the file and RegisteredTags)

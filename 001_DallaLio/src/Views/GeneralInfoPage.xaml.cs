@@ -111,7 +111,18 @@ namespace DallaLio.Views
 
 
             var client = new HttpClient();
-            var response = await client.GetAsync(RestUrl);
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(RestUrl);
+            }
+            catch (Exception)
+            {
+                // The constructor does not await this call, so a failed request, or an empty URL
+                // for an unknown language, is shown here.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return null;
+            }
             // On a failed status nothing is bound and null is returned, so the page keeps its XAML
             // defaults.
             if (response.IsSuccessStatusCode)

@@ -113,7 +113,17 @@ namespace DallaLio.Views
             string URI = App.ApiUrl + "/wp-json/v1/subscribers/" + SubscriberID + "/notifications";
 
             HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(URI);
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(URI);
+            }
+            catch (Exception)
+            {
+                // The constructor does not await this call, so a network failure is shown here.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return null;
+            }
 
             if (response.IsSuccessStatusCode)
             {
@@ -169,13 +179,11 @@ namespace DallaLio.Views
             var content = new StringContent
                (JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            // .Result blocks the calling thread until the POST completes, even inside this async
-            // method.
-            HttpResponseMessage response = client.PostAsync(uri, content).Result;
+            HttpResponseMessage response = await client.PostAsync(uri, content);
 
             if (response.IsSuccessStatusCode)
             {
-                string Xtrackjson = response.Content.ReadAsStringAsync().Result;
+                string Xtrackjson = await response.Content.ReadAsStringAsync();
                 return Xtrackjson;
             }
             else
@@ -194,11 +202,11 @@ namespace DallaLio.Views
 
             // The clear request is sent with an empty body; the subscriber is identified only by
             // the URL path.
-            HttpResponseMessage response = client.PostAsync(URI, null).Result;
+            HttpResponseMessage response = await client.PostAsync(URI, null);
 
             if (response.IsSuccessStatusCode)
             {
-                string responsecontent = response.Content.ReadAsStringAsync().Result;
+                string responsecontent = await response.Content.ReadAsStringAsync();
                 return responsecontent;
             }
             else

@@ -153,7 +153,7 @@ namespace DallaLio.Views
 
             }
 
-            if (MainPost[index].Budget.Count == 0)
+            else if (MainPost[index].Budget.Count == 0)
             {
                 budget.HeightRequest = 0;
                 label2.HeightRequest = 0;
@@ -446,7 +446,7 @@ namespace DallaLio.Views
 
             var fullTagString = "\r\n";
 
-            if (MainPost[index].Budget.Count == 0)
+            if (MainPost[index].Budget == null || MainPost[index].Budget.Count == 0)
             {
                 label2.IsVisible = false;
                 label2.HeightRequest = 0;
@@ -533,10 +533,11 @@ namespace DallaLio.Views
             else
             {
                 string mydeviceId = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt");
-                // Without a stored device ID, the subscriber is sent as "0000".
+                // Without a stored device ID there is no subscriber of this device's own, so the
+                // button is hidden.
                 if (!File.Exists(mydeviceId))
                 {
-                    SubscriberID = "0000";
+                    subscribe.IsVisible = false;
                 }
                 else
                 {
@@ -671,12 +672,12 @@ namespace DallaLio.Views
         }
 
         /// <summary>
-        /// Copies Image_Url into the carousel source; an empty list collapses the carousel.
+        /// Copies Image_Url into the carousel source; a missing or empty list collapses the carousel.
         /// </summary>
         private void BindSlider(Post res)
         {
             List<string> ImageList = new List<string>();
-            if (res.Image_Url.Count != 0)
+            if (res.Image_Url != null && res.Image_Url.Count != 0)
             {
                 foreach (var item in res.Image_Url)
                 {
@@ -694,7 +695,7 @@ namespace DallaLio.Views
         
 
 
-        private void register_Clicked(object sender, EventArgs e)
+        private async void register_Clicked(object sender, EventArgs e)
         {
             var subscriberJson = new EventSubscription { type = "event_scheme", id = eid, subscriber_id = SubscriberID };
 
@@ -707,7 +708,7 @@ namespace DallaLio.Views
                 switch (serial)
                 {
                     case Device.iOS:
-                        RegisterDevice(subscriberJson);
+                        await RegisterDevice(subscriberJson);
                         // RegisterDevice must run first because it refreshes RegisteredTags
                         // through Checksub; Register then pushes that list as the device's
                         // notification tags.
@@ -715,7 +716,7 @@ namespace DallaLio.Views
                         break;
                     case Device.Android:
 
-                        RegisterDevice(subscriberJson);
+                        await RegisterDevice(subscriberJson);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     // On UWP the button does nothing: no request is sent and no tags are
@@ -730,12 +731,12 @@ namespace DallaLio.Views
                 switch (serial)
                 {
                     case Device.iOS:
-                        UnSubscribeEvent(subscriberJson);
+                        await UnSubscribeEvent(subscriberJson);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.Android:
 
-                        UnSubscribeEvent(subscriberJson);
+                        await UnSubscribeEvent(subscriberJson);
                         DependencyService.Get<AzureRegistration>().Register(RegisteredTags);
                         break;
                     case Device.UWP:
@@ -748,11 +749,11 @@ namespace DallaLio.Views
 
 
         /// <summary>
-        /// Posts the subscription and blocks on the response with .Result. On success the button
+        /// Posts the subscription and awaits the response. On success the button
         /// flips to unsubscribe; on failure the Data string from the response body becomes the
         /// alert text.
         /// </summary>
-        public void RegisterDevice(EventSubscription data)
+        public async Task RegisterDevice(EventSubscription data)
         {
             HttpClient client = new HttpClient();
 
@@ -760,12 +761,22 @@ namespace DallaLio.Views
             StringContent(JsonConvert.SerializeObject(data),
             Encoding.UTF8, "application/json");
 
-            var response = client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.PostAsync(App.ApiUrl + "/wp-json/v1/subscribers", content);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
 
             if (response.IsSuccessStatusCode)
             {
-                var responseString = response.Content.ReadAsStringAsync().Result;
+                var responseString = await response.Content.ReadAsStringAsync();
 
                 var results = JsonConvert.DeserializeObject<ContactViewModel>(responseString);
                  BindValues(results);
@@ -801,13 +812,13 @@ namespace DallaLio.Views
                 // Checksub rebuilds RegisteredTags before this method returns. The Register call
                 // that follows in register_Clicked therefore sends a tag list that already
                 // includes this event.
-                Checksub().Wait();
+                await Checksub();
 
             }
 
             else
             {
-                var responseString = response.Content.ReadAsStringAsync().Result;
+                var responseString = await response.Content.ReadAsStringAsync();
 
                 var results = JsonConvert.DeserializeObject<ContactViewModel>(responseString);
                 var text = BindValues(results);
@@ -830,7 +841,7 @@ namespace DallaLio.Views
         }
 
 
-        public void UnSubscribeEvent(EventSubscription data)
+        public async Task UnSubscribeEvent(EventSubscription data)
         {
             HttpClient client = new HttpClient();
 
@@ -844,7 +855,17 @@ namespace DallaLio.Views
                 Content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json"),
                 RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers")
             };
-            var response = client.SendAsync(httpRequestMessage).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(httpRequestMessage);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the state and tags stay as they were.
+                await DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
 
             if (response.IsSuccessStatusCode)
             {
@@ -874,7 +895,7 @@ namespace DallaLio.Views
 
                 // As after subscribing, RegisteredTags is rebuilt here, so the following Register
                 // call sends a list without this event's tag.
-                Checksub().Wait();
+                await Checksub();
             }
             else
             {
@@ -988,12 +1009,20 @@ namespace DallaLio.Views
 
 
             HttpClient client = new HttpClient();
-            HttpResponseMessage response = client.GetAsync(url).Result;
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(url);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
 
 
             if (response.IsSuccessStatusCode)
             {
-                var responseString = response.Content.ReadAsStringAsync().Result;
+                var responseString = await response.Content.ReadAsStringAsync();
 
                 var results = JsonConvert.DeserializeObject<CheckSubscriptions>(responseString);
 

@@ -106,8 +106,8 @@ namespace DallaLio.Views
                 if (File.Exists(filePath))
                 {
                     this.subscriberid = File.ReadAllText(filePath);
-                    // Checksub is not awaited, but it blocks on its request, so RegisteredTags is
-                    // filled before the list request below starts.
+                    // Checksub is not awaited; it fills RegisteredTags when its request completes,
+                    // while the list request below runs.
                     this.Checksub();
                     // The list is shown only when this request succeeds; a failed response leaves
                     // the loader visible and the list hidden.
@@ -136,7 +136,7 @@ namespace DallaLio.Views
         /// </summary>
         /// <param name="Sender">Returns the sender</param>
         /// <param name="args">Returns the arguments</param>
-        public void Delete(object Sender, EventArgs args)
+        public async void Delete(object Sender, EventArgs args)
         {
             int position;
             int.TryParse(((Button)Sender).ClassId, out position);
@@ -145,9 +145,9 @@ namespace DallaLio.Views
             // position stays 0 and the first row is used.
             var delete = new EventSubscription { type = this.CategoryArrayList[position].Object_Type, id = this.CategoryArrayList[position].Object_ID.ToString(), subscriber_id = this.subscriberid };
 
-            this.UnSubscribeEvent(delete);
-            // UnSubscribeEvent returns before the list is fetched again, because Checksub is not
-            // awaited, so the tags passed here are the ones built before this delete.
+            await this.UnSubscribeEvent(delete);
+            // UnSubscribeEvent awaits Checksub, so the tags passed here are the ones rebuilt after
+            // this delete.
             DependencyService.Get<AzureRegistration>().Register(this.RegisteredTags);
         }
 
@@ -166,9 +166,9 @@ namespace DallaLio.Views
 
                 if (answer == true)
                 {
-                    this.UnSubscribeAllEvent();
-                    // As with a single delete, these tags come from before the unsubscribe, since
-                    // the refresh inside it is not awaited.
+                    await this.UnSubscribeAllEvent();
+                    // As with a single delete, these tags are the ones rebuilt after the
+                    // unsubscribe.
                     DependencyService.Get<AzureRegistration>().Register(this.RegisteredTags);
                 }
                 else
@@ -182,7 +182,7 @@ namespace DallaLio.Views
 
                 if (answer == true)
                 {
-                    this.UnSubscribeAllEvent();
+                    await this.UnSubscribeAllEvent();
                     DependencyService.Get<AzureRegistration>().Register(this.RegisteredTags);
                 }
             }
@@ -196,12 +196,21 @@ namespace DallaLio.Views
         {
             string apiUrl = App.ApiUrl + "/wp-json/v1/subscribers/" + this.subscriberid;
             var client = new HttpClient();
-            // Blocking on .Result runs the request synchronously, so the tags and the stored file
-            // are ready before this call returns, even though the caller does not await it.
-            HttpResponseMessage response = client.GetAsync(apiUrl).Result;
+            // The tags and the stored file are ready when the returned task completes; a network
+            // failure leaves them as they were.
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(apiUrl);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
             if (response.IsSuccessStatusCode)
             {
-                string Content = response.Content.ReadAsStringAsync().Result;
+                string Content = await response.Content.ReadAsStringAsync();
                 var subscriptions = JsonConvert.DeserializeObject<CheckSubscriptions>(Content);
                 this.CreateTagList(subscriptions);
                 // The raw response is stored as it came back, replacing the earlier copy of
@@ -247,7 +256,7 @@ namespace DallaLio.Views
         /// <summary>
         /// Unsubscribing from all the events
         /// </summary>
-        public void UnSubscribeAllEvent()
+        public async Task UnSubscribeAllEvent()
         {
             var client = new HttpClient();
             var requestDelete = new HttpRequestMessage()
@@ -256,7 +265,19 @@ namespace DallaLio.Views
                 RequestUri = new Uri(" " + App.ApiUrl + "/wp-json/v1/subscribers/" + this.subscriberid + "/all"),
             };
 
-            if (client.SendAsync(requestDelete).Result.IsSuccessStatusCode)
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(requestDelete);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the list and tags stay as they were.
+                await this.DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
+
+            if (response.IsSuccessStatusCode)
             {
                 // For a language other than "en" or "mt", no success message is shown.
                 string language = (string)Application.Current.Properties["CYVOVAN_Language"];
@@ -275,7 +296,7 @@ namespace DallaLio.Views
                 // This text is in English whatever the language setting; BindValues replaces it
                 // when the new list comes back empty.
                 this.NetworkErrorLabel.Text = "You have not subscribed to any events/schemes or categories. ";
-                this.Checksub();
+                await this.Checksub();
                 this.unsubscribeall.IsVisible = false;
                 this.GetAPIDataAsync();
             }
@@ -301,7 +322,7 @@ namespace DallaLio.Views
         /// UnsubscribeEvent from the event
         /// </summary>
         /// <param name="data">Returns pass data</param>
-        public void UnSubscribeEvent(EventSubscription data)
+        public async Task UnSubscribeEvent(EventSubscription data)
         {
             var client = new HttpClient();
             var requestDelete = new HttpRequestMessage()
@@ -310,7 +331,19 @@ namespace DallaLio.Views
                 Method = HttpMethod.Delete,
                 RequestUri = new Uri(App.ApiUrl + "/wp-json/v1/subscribers"),
             };
-            if (client.SendAsync(requestDelete).Result.IsSuccessStatusCode)
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(requestDelete);
+            }
+            catch (Exception)
+            {
+                // A network failure or timeout is shown, and the list and tags stay as they were.
+                await this.DisplayAlert("Network Error", "Please check your internet connection.", "OK");
+                return;
+            }
+
+            if (response.IsSuccessStatusCode)
             {
                 string language = (string)Application.Current.Properties["CYVOVAN_Language"];
                 if (language == "en")
@@ -325,7 +358,7 @@ namespace DallaLio.Views
                 // As with unsubscribing from all, the list is cleared first so the new fetch does
                 // not append duplicate rows.
                 this.CategoryArrayList.Clear();
-                this.Checksub();
+                await this.Checksub();
                 this.GetAPIDataAsync();
             }
             else
