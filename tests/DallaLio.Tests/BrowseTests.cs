@@ -42,6 +42,19 @@ namespace DallaLio.Tests
         }
 
         [Fact]
+        public void APostWithNoBudgetOrImageListStillOpens()
+        {
+            using var phone = new Phone().Home();
+            var posts = Newtonsoft.Json.JsonConvert.DeserializeObject<DallaLio.ViewModel.CategoriesAndFiltersViewModel>(System.IO.File.ReadAllText(phone.AppFile("EnCategoriesAndFilters.txt")))
+                .Data.MainCategories[0].Children[0].Posts;
+            posts[0].Budget = null;
+            posts[0].Image_Url = null;
+            phone.Open(() => new DallaLio.Views.PostDescriptionPage(0, posts));
+            phone.See("START-UP FINANCE SCHEME");
+            Assert.DoesNotContain("BUDGET", phone.Shown);
+        }
+
+        [Fact]
         public void ARelatedSchemeOpensItsOwnDetails()
         {
             using var phone = new Phone().Home();

@@ -37,6 +37,18 @@ namespace DallaLio.Tests
         }
 
         [Fact]
+        public void ContactUsWithTheApiUnreachableSaysSoAndKeepsTheForm()
+        {
+            using var phone = ContactForm();
+            Fill(phone, "ann@mail.mt");
+            phone.Unreachable();
+            phone.Tap("[SUBMIT]");
+            phone.See("ALERT Network Error");
+            phone.Reachable();
+            Assert.Contains("<Ann Borg>", phone.Shown);
+        }
+
+        [Fact]
         public void ContactUsRefusesAnEmptyFieldAndABadEmail()
         {
             using var phone = ContactForm();
@@ -81,6 +93,11 @@ namespace DallaLio.Tests
             phone.See("<p>The portal lists the incentives open to enterprises.</p>");
             Assert.Contains("carousel https://img.portal.example/slider/one.png | https://img.portal.example/slider/two.png", phone.Shown);
             Assert.Contains("Grants and loans", phone.Shown);
+            phone.Tap("image LeftArrow.png");
+            phone.Unreachable();
+            phone.Tap("General Info");
+            phone.See("ALERT Network Error");
+            phone.Reachable();
         }
 
         [Fact]

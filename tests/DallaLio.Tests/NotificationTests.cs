@@ -51,7 +51,7 @@ namespace DallaLio.Tests
             phone.Tap("bell.png");
             phone.Tap("[clear]");
             Assert.True(phone.Device.WaitFor(s => !s.Any(l => l.Contains("Export fair"))));
-            Assert.Contains("\"data\":[]", phone.Get("v1/subscribers/" + phone.Device.AndroidId + "/notifications"));
+            Assert.True(phone.Device.WaitFor(s => phone.Get("v1/subscribers/" + phone.Device.AndroidId + "/notifications").Contains("\"data\":[]")));
         }
 
         [Fact]
@@ -65,6 +65,23 @@ namespace DallaLio.Tests
             Assert.DoesNotContain("NOTIFICATION Deadline", phone.Shown);
             phone.Tap("image LeftArrow.png");
             phone.See("START-UPS");
+        }
+
+        [Fact]
+        public void APushWithoutATitleIsShownAndTheListSaysWhenTheApiIsUnreachable()
+        {
+            using var phone = new Phone().Home();
+            phone.Device.Invoke(() =>
+            {
+                new DallaLio.Droid.MyFirebaseMessagingService().OnMessageReceived(
+                    new Firebase.Messaging.RemoteMessage("firebase", new Dictionary<string, string> { ["message"] = "No title here" }));
+                return 0;
+            });
+            phone.See("No title here");
+            phone.Unreachable();
+            phone.Tap("bell.png");
+            phone.See("ALERT Network Error");
+            phone.Reachable();
         }
 
         [Fact]

@@ -31,6 +31,7 @@ namespace DallaLio.Tests
         public Phone(string folder = null, bool offline = false, string activity = null, IDictionary<string, string> extras = null)
         {
             Api = api.Value;
+            Reachable();
             Folder = folder ?? Path.Combine(Path.GetTempPath(), "dallalio-" + Guid.NewGuid().ToString("N"));
             Device = new AndroidDevice(typeof(DallaLio.Droid.MainActivity).Assembly, Folder);
             Plugin.Connectivity.CrossConnectivity.Current.IsConnected = !offline;
@@ -81,6 +82,13 @@ namespace DallaLio.Tests
         public void Subscribe(string type, string id) =>
             Assert.True(new HttpClient().PostAsync(Api + "/wp-json/v1/subscribers",
                 new StringContent("{\"type\":\"" + type + "\",\"id\":\"" + id + "\",\"subscriber_id\":\"" + Device.AndroidId + "\"}")).Result.IsSuccessStatusCode);
+
+        /// <summary>
+        /// Points the app at an address where nothing answers, until Reachable.
+        /// </summary>
+        public void Unreachable() => Environment.SetEnvironmentVariable("DALLALIO_API_URL", "http://127.0.0.1:1");
+
+        public void Reachable() => Environment.SetEnvironmentVariable("DALLALIO_API_URL", Api);
 
         public string AppFile(string name) => Path.Combine(Device.AppDataFolder, name);
 

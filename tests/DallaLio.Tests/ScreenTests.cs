@@ -37,6 +37,10 @@ namespace DallaLio.Tests
             phone.Open(() => new EventPage2());
             phone.See("Start-ups");
             Assert.Contains("image https://img.portal.example/categories/training.png", phone.Shown);
+            phone.Unreachable();
+            phone.Open(() => new EventPage2());
+            phone.See("ALERT Network Error");
+            phone.Reachable();
         }
 
         [Fact]

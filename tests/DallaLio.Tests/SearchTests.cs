@@ -52,6 +52,18 @@ namespace DallaLio.Tests
         }
 
         [Fact]
+        public void ASubCategoryPageHandsItsActiveFiltersOnToTheEventsPage()
+        {
+            using var phone = new Phone().Home();
+            var startups = Newtonsoft.Json.JsonConvert.DeserializeObject<DallaLio.ViewModel.CategoriesAndFiltersViewModel>(System.IO.File.ReadAllText(phone.AppFile("EnCategoriesAndFilters.txt")))
+                .Data.MainCategories[0];
+            phone.Open(() => new DallaLio.Views.CategoryChildrenPage(startups.ID, 0, startups.Children, startups.Name, new System.Collections.Generic.List<int> { 5 }));
+            phone.Tap("INNOVATION");
+            phone.See("Start-up Finance Scheme");
+            Assert.DoesNotContain("Innovation Vouchers", phone.Shown);
+        }
+
+        [Fact]
         public void TheEventsPageFiltersItsListAndResetsIt()
         {
             using var phone = new Phone().Home();

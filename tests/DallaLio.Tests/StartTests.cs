@@ -84,5 +84,16 @@ namespace DallaLio.Tests
             Assert.True(phone.Device.WaitFor(s => !s.Any(l => l.Contains("ALERT")), 5));
             Assert.Contains("NATIONAL AUTHORITY", phone.Shown);
         }
+
+        [Fact]
+        public void AFirstStartWithTheApiUnreachableShowsTheNetworkError()
+        {
+            using var phone = new Phone();
+            phone.See("LANGUAGE/LINGWI");
+            phone.Unreachable();
+            phone.Tap("english.png");
+            phone.See("ALERT Network Error");
+            phone.Reachable();
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace DallaLio.Tests
             phone.See("ALERT MESSAGE: SUBSCRIBED SUCCESSFULLY");
             phone.Tap("[OK]");
             phone.See("[UNSUBSCRIBE]");
-            Assert.Contains("\"7\"", File.ReadAllText(phone.AppFile("Subscribes.txt")));
+            Assert.True(phone.Device.WaitFor(s => File.ReadAllText(phone.AppFile("Subscribes.txt")).Contains("\"7\"")));
             Assert.True(phone.Device.WaitFor(s => phone.Tags.Contains("category_7")));
             phone.Tap("image LeftArrow.png");
             phone.Tap("START-UPS");
@@ -78,6 +78,44 @@ namespace DallaLio.Tests
             phone.Tap("[SUBSCRIBE]");
             phone.See("ALERT Message: Already subscribed");
             Assert.Contains("[SUBSCRIBE]", phone.Shown);
+        }
+
+        [Fact]
+        public void WithTheApiUnreachableEachSubscribeButtonSaysSoAndStaysAsItWas()
+        {
+            using var phone = new Phone().Home();
+            void TapUnreachable(string button)
+            {
+                phone.Unreachable();
+                phone.Tap(button);
+                phone.See("ALERT Network Error");
+                phone.Reachable();
+                phone.Tap("[OK]");
+                phone.See(button);
+            }
+            phone.Tap("START-UPS");
+            TapUnreachable("[SUBSCRIBE]");
+            phone.Tap("INNOVATION");
+            TapUnreachable("[SUBSCRIBE]");
+            phone.Tap("Start-up Finance Scheme");
+            TapUnreachable("[SUBSCRIBE]");
+            phone.Tap("image LeftArrow.png");
+            phone.Tap("image LeftArrow.png");
+            phone.Tap("interests/digital.png");
+            phone.Tap("PRESS HERE TO SEARCH");
+            TapUnreachable("[SUBSCRIBE]");
+            phone.Tap("image LeftArrow.png");
+            phone.Tap("image LeftArrow.png");
+            phone.Tap("interests/green.png");
+            phone.Tap("PRESS HERE TO SEARCH");
+            TapUnreachable("[SUBSCRIBE]");
+            phone.Subscribe("category", "10");
+            phone.Tap("image LeftArrow.png");
+            phone.Tap("Menu.png");
+            phone.Tap("Subscriptions");
+            phone.See("Exports");
+            TapUnreachable("[UNSUBSCRIBE]");
+            Assert.Contains("\"10\"", phone.Get("v1/subscribers/" + phone.Device.AndroidId));
         }
 
         [Fact]
