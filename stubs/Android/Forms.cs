@@ -35,6 +35,9 @@ namespace Xamarin.Forms
         public static void Init(Android.Content.Context activity, Android.OS.Bundle bundle)
         {
             Context = activity;
+            // A layout pass left scheduled on a device that has since quit is dropped with it;
+            // a new device starts with none pending, as a new process would.
+            typeof(Layout).GetField("s_relayoutInProgress", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             if (initialized)
                 return;
             initialized = true;
