@@ -32,7 +32,7 @@ namespace DallaLio.Droid
             Log.Debug(TAG, "FCM token: " + token);
             // The returned task is not awaited, so Register returns before the hub call finishes
             // and any failure in it goes unobserved.
-            var x = SendRegistrationToServerAsync(token, datas);
+            _ = SendRegistrationToServerAsync(token, datas);
         }
 
 
@@ -40,14 +40,13 @@ namespace DallaLio.Droid
         {
             // Register for push with your mobile app
             hub = new NotificationHub("<notification-hub-name>", "<notification-hub-listen-connection-string>", context);
-            var t = data;
             // The hub registration call blocks, so it runs on a worker thread to keep the caller
             // free.
             var regID =  await Task.Run(() =>
             {
                // The tags come from the caller's list; an empty list registers the token with no
                // tags.
-               return hub.Register(token, t.ToArray()).RegistrationId;
+               return hub.Register(token, data.ToArray()).RegistrationId;
             });
 
             Log.Debug(TAG, "Successful registration of ID " + regID);

@@ -70,15 +70,13 @@ namespace DallaLio.Droid
             window.ClearFlags(WindowManagerFlags.TranslucentStatus);
             window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 
-            // version is not used afterwards.
-            var version = "v1";
             var sub = new Subscription();
             // ANDROID_ID serves as the device id for the subscription; it is the same id the token
             // refresh service sends.
             var uuid = Android.Provider.Settings.Secure.GetString(Xamarin.Forms.Forms.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
-            var notificationHubResult = sub.Subscribe(uuid);
+            sub.Subscribe(uuid);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 window.SetStatusBarColor(Color.Rgb(88, 50, 125));
             }

@@ -44,7 +44,7 @@ namespace DallaLio.Droid
             // The service's own ContentResolver, so this also runs before any activity has started.
             var user_uuid = Android.Provider.Settings.Secure.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
-            var service_result = sub.Subscribe(user_uuid);
+            sub.Subscribe(user_uuid);
 
             hub = new NotificationHub(Constants.NotificationHubName, Constants.ListenConnectionString, this);
             // Every device gets the same single tag, so a send to that tag reaches all registered

@@ -30,7 +30,7 @@ namespace DallaLio.Droid
             window.ClearFlags(WindowManagerFlags.TranslucentStatus);
             window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 window.SetStatusBarColor(Color.Rgb(88, 50, 125));
             }

@@ -21,7 +21,7 @@ namespace DallaLio.Droid
             windowInstance.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
 
             // The status bar colour can only be set from API level 21 on.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 windowInstance.SetStatusBarColor(new Android.Graphics.Color(88, 50, 125));
 
             // NoHistory drops this activity once it is left, so Back from the main screen does not
