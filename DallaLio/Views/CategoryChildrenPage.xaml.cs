@@ -33,7 +33,7 @@ namespace DallaLio.Views
             eid = category_id;
             cur_postlist = new List<Post>();
             // This indexer throws KeyNotFoundException if "CYVOVAN_Language" was never stored. The
-            // later read at 204 checks ContainsKey, but this read runs first.
+            // later read in the constructor checks ContainsKey, but this read runs first.
             string lan = (string)Application.Current.Properties["CYVOVAN_Language"];
             if (lan == "en")
             {
@@ -106,12 +106,12 @@ namespace DallaLio.Views
             // width, which shows two rows of width/2 tiles.
             if(Device.Idiom == TargetIdiom.Tablet)
             {
-                abc.HeightRequest = height / 1.66;
+                gridScroll.HeightRequest = height / 1.66;
             }
 
             else
             {
-                abc.HeightRequest = width;
+                gridScroll.HeightRequest = width;
             }
 
             // A width above 760 units enlarges the header fonts. Otherwise, titles longer than 15
@@ -399,11 +399,11 @@ namespace DallaLio.Views
             FiltergridLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(wid / val) });
             for (int i = 0; i < FilterArrayList.Count; i++)
             {
-                var product = FilterArrayList[i];
+                var interest = FilterArrayList[i];
                 // Each tile's ClassId is its position in FilterArrayList, not the interest id.
                 // PreviousSelectedFilter is parsed from it.
                 var ID = i.ToString();
-                string fname = product.Name;
+                string fname = interest.Name;
                 var background = new StackLayout
                 {
                     Margin = new Thickness(2.5, 2.5, 2.5, 2.5),
@@ -431,7 +431,7 @@ namespace DallaLio.Views
                     DownsampleToViewSize = true,
                     RetryCount = 0,
                     RetryDelay = 250,
-                    Source = product.ImageUrl
+                    Source = interest.ImageUrl
                 };
 
                 FiltergridLayout.Children.Add(layer, i, 0);
@@ -441,7 +441,7 @@ namespace DallaLio.Views
                 // Interests already in the incoming filter list start out highlighted.
                 for (int j = 0; j < activefilters.Count; j++)
                 {
-                    if(product.ID == activefilters[j])
+                    if(interest.ID == activefilters[j])
                     {
                         image.BackgroundColor = Color.FromRgb(175, 150, 193);
                     }
@@ -486,7 +486,7 @@ namespace DallaLio.Views
                             {
                                 for (int k = 0, count = post.Interest.Count; k < count; k++)
                                 {
-                                    if (post.Interest[k].ID == product.ID)
+                                    if (post.Interest[k].ID == interest.ID)
                                     {
                                         Filtered_Posts.Add(post);
                                     }
@@ -498,12 +498,12 @@ namespace DallaLio.Views
                         // posts were found.
                         Filtered_Posts = Filtered_Posts.GroupBy(m => m.ID).Select(y => y.First()).ToList();
                         cur_postlist = Filtered_Posts;
-                        cur_iD = product.ID;
-                        cur_EventTitle = product.Name;
+                        cur_iD = interest.ID;
+                        cur_EventTitle = interest.Name;
                         isClicked = 1;
                     }
 
-                    else if (product.ID == cur_iD && isClicked == 1) {
+                    else if (interest.ID == cur_iD && isClicked == 1) {
                         if (PreviousSelectedFilter != -1) {
                             searchlabel.TextColor = Color.Black;
                             arealabel.TextColor = Color.Black;
@@ -530,7 +530,7 @@ namespace DallaLio.Views
                             cur_EventTitle = null;
                         }
                     }
-                    else if (PreviousSelectedFilter != -1 && product.ID != cur_iD && isClicked == 1) {
+                    else if (PreviousSelectedFilter != -1 && interest.ID != cur_iD && isClicked == 1) {
                         image.BackgroundColor = Color.FromRgb(175, 150, 193);
                         background.BackgroundColor = Color.FromRgb(175, 150, 193);
                         arealabel.Text = ": " + fname.ToUpper();
@@ -562,7 +562,7 @@ namespace DallaLio.Views
                             {
                                 for (int k = 0, count = post.Interest.Count; k < count; k++)
                                 {
-                                    if (post.Interest[k].ID == product.ID)
+                                    if (post.Interest[k].ID == interest.ID)
                                     {
                                         Filtered_Posts.Add(post);
                                     }
@@ -572,8 +572,8 @@ namespace DallaLio.Views
                         }
                         Filtered_Posts = Filtered_Posts.GroupBy(m => m.ID).Select(y => y.First()).ToList();
                         cur_postlist = Filtered_Posts;
-                        cur_iD = product.ID;
-                        cur_EventTitle = product.Name;
+                        cur_iD = interest.ID;
+                        cur_EventTitle = interest.Name;
                         isClicked = 1;
                     }
                 };
@@ -725,7 +725,7 @@ namespace DallaLio.Views
                     // These values are copied into locals so each tap lambda keeps its own tile's
                     // index and title instead of the shared label field.
                     string pi = label.ClassId;
-                    string CategoryT = label.Text;
+                    string categoryTitle = label.Text;
 
                     contenter = new StackLayout
                     {
@@ -746,11 +746,11 @@ namespace DallaLio.Views
                     contenter.Children.Add(container);
                     contenter.GestureRecognizers.Add(new TapGestureRecognizer((Xamarin.Forms.View view) =>
                     {
-                        this.OnLabelClicked(pi, CategoryT);
+                        this.OnLabelClicked(pi, categoryTitle);
                     }));
                     image.GestureRecognizers.Add(new TapGestureRecognizer((Xamarin.Forms.View view) =>
                     {
-                        this.OnLabelClicked(pi, CategoryT);
+                        this.OnLabelClicked(pi, categoryTitle);
                     }));
 
                     // Order sets the z-order: the grey backdrop first, then the coloured tile,
@@ -762,13 +762,13 @@ namespace DallaLio.Views
                 }
             }
         }
-        public void OnLabelClicked(string pi, string CategoryT)
+        public void OnLabelClicked(string pi, string categoryTitle)
         {
             // pi is an index into CategoryChild. Since BindValues was given this same list, the
             // index matches the tile's position.
             int i = int.Parse(pi);
             int id = CategoryChild[i].ID;
-            string ctitle = CategoryT;
+            string ctitle = categoryTitle;
             List<Category> Children = CategoryChild[i].Children;
             List<Post> PostList = CategoryChild[i].Posts;
             int index = i;

@@ -20,7 +20,7 @@ namespace DallaLio.Views
             FullName.Text = null;
             Email.Text = null;
             MessageSubject.Text = null;
-            MessageBoby.Text = null;
+            MessageBody.Text = null;
 
             var size = CrossScreen.Current.Size;
             // A width over 760 gets the large title font, anything else gets medium.
@@ -53,7 +53,7 @@ namespace DallaLio.Views
         {
             // Only null counts as missing, so a field holding spaces passes. The fields are reset
             // to null after a send, so an untouched form fails here.
-            if (FullName.Text == null || Email.Text == null || MessageSubject.Text == null || MessageBoby.Text == null )
+            if (FullName.Text == null || Email.Text == null || MessageSubject.Text == null || MessageBody.Text == null )
             {
                 DisplayAlert("ERROR", "Please enter valid data properly", "Ok"); 
                 return;
@@ -82,7 +82,7 @@ namespace DallaLio.Views
             // The message type comes from the radio control and is not checked for a selection.
             contactUs.message_type = rBtn.SelectedRadioValue;
             contactUs.subject = MessageSubject.Text;
-            contactUs.message = MessageBoby.Text;
+            contactUs.message = MessageBody.Text;
 
             await SaveContact(contactUs);
             
@@ -116,9 +116,9 @@ namespace DallaLio.Views
                 
                 // The body must parse as a ContactViewModel. If it parses to null, BindValues
                 // throws.
-                var conatctResponse = JsonConvert.DeserializeObject<ContactViewModel>(content);
+                var contactResponse = JsonConvert.DeserializeObject<ContactViewModel>(content);
 
-                var val = BindValues(conatctResponse);
+                var val = BindValues(contactResponse);
 
                 DisplayAlert("SUCCESS", val, "Ok"); 
 
@@ -127,7 +127,7 @@ namespace DallaLio.Views
                 FullName.Text = null;
                 Email.Text = null;
                 MessageSubject.Text = null;
-                MessageBoby.Text = null;
+                MessageBody.Text = null;
             }
             else
             {

@@ -89,7 +89,7 @@ namespace DallaLio.Views
 
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                abc.HeightRequest = (double)(height) / 1.66;
+                gridScroll.HeightRequest = (double)(height) / 1.66;
 
                 menu.WidthRequest = 60;
                 notification.WidthRequest = 60;
@@ -98,7 +98,7 @@ namespace DallaLio.Views
             {
                 menu.WidthRequest = 40;
                 notification.WidthRequest = 40;
-                abc.HeightRequest = width;
+                gridScroll.HeightRequest = width;
             }
 
             if (width > 760)
@@ -984,16 +984,16 @@ namespace DallaLio.Views
 
             HttpClient httpClient = new HttpClient();
             string newresp = await httpClient.GetStringAsync(url);
-            var wph_test = CalculateMD5Hash(newresp);
+            var newHash = CalculateMD5Hash(newresp);
             string EnfileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EnCategoriesAndFilters.txt");
             var storedjson = File.ReadAllText(EnfileName);
-            var wph_teststored = CalculateMD5Hash(storedjson);
+            var storedHash = CalculateMD5Hash(storedjson);
             HttpResponseMessage response = await httpClient.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
-                if (wph_test != wph_teststored)
+                if (newHash != storedHash)
 
                 {
                     File.WriteAllText(EnfileName, newresp);
@@ -1044,17 +1044,17 @@ namespace DallaLio.Views
 
             HttpClient httpClient = new HttpClient();
             string newresp = await httpClient.GetStringAsync(url);
-            var wph_test = CalculateMD5Hash(newresp);
+            var newHash = CalculateMD5Hash(newresp);
             string MtfileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MtCategoriesAndFilters.txt");
 
             var storedjson = File.ReadAllText(MtfileName);
-            var wph_teststored = CalculateMD5Hash(storedjson);
+            var storedHash = CalculateMD5Hash(storedjson);
             HttpResponseMessage response = await httpClient.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
-                if (wph_test != wph_teststored)
+                if (newHash != storedHash)
 
                 {
                     File.WriteAllText(MtfileName, newresp);

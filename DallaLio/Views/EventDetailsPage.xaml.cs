@@ -109,8 +109,8 @@ namespace DallaLio.Views
             {
                 // A null image list collapses the carousel to zero height instead of showing an
                 // empty 200-unit slider.
-                carousalHolder.HeightRequest = 0;
-                carousal.HeightRequest = 0;
+                carouselHolder.HeightRequest = 0;
+                carousel.HeightRequest = 0;
 
             }
 
@@ -134,7 +134,7 @@ namespace DallaLio.Views
             {
                 car_images.Add(item);
             }
-            carousal.ItemsSource = car_images;
+            carousel.ItemsSource = car_images;
 
         }
 

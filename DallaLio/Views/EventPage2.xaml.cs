@@ -27,8 +27,8 @@ namespace DallaLio.Views
 		{
 			InitializeComponent();
             // Screen height taken once here; later tile rows are sized from it.
-            Plugin.XamJam.Screen.Abstractions.ScreenSize SS = CrossScreen.Current.Size;
-            height = SS.Height;
+            Plugin.XamJam.Screen.Abstractions.ScreenSize screenSize = CrossScreen.Current.Size;
+            height = screenSize.Height;
             CatagoryArrayList = new List<Category>();
             // Not awaited, so the constructor returns before the categories arrive and the grid is
             // filled later.

@@ -253,14 +253,14 @@ namespace DallaLio.Views
             var swipeRecognizer = new TapGestureRecognizer();
             swipeRecognizer.Tapped += async (s, e) =>
             {
-                var rei = pg_count;
+                var pagesLeft = pg_count;
 
                 if (pg_count > 0)
                 {
                     for (int i = 0; i < pg_count; i++)
                     {
-                        Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - rei]);
-                        rei--;
+                        Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - pagesLeft]);
+                        pagesLeft--;
                     }
                     await Navigation.PopAsync(false);
                 }
@@ -538,7 +538,7 @@ namespace DallaLio.Views
 
             for (var i = 0; i < FilterArrayList.Count; i++)
             {
-                var product = FilterArrayList[i];
+                var interest = FilterArrayList[i];
                 var filterId = i.ToString();
                 StackLayout filter = new StackLayout()
                 {
@@ -566,13 +566,13 @@ namespace DallaLio.Views
                     DownsampleToViewSize = true,
                     RetryCount = 0,
                     RetryDelay = 250,
-                    Source = product.ImageUrl,
+                    Source = interest.ImageUrl,
                 };
                 for (int j = 0; j < activefilters.Count; j++)
                 {
 
 
-                    if (product.ID == activefilters[j])
+                    if (interest.ID == activefilters[j])
                     {
 
                         filterlabel.BackgroundColor = Color.FromRgb(175, 150, 193);
@@ -582,7 +582,7 @@ namespace DallaLio.Views
                         // filterdata. This is why the constructor calls BindFilterValues before
                         // choosing FilterBindSubcategory or BindSubcategory. If activefilters
                         // holds the same ID twice, the second Add throws.
-                        filterdata.Add(cachedImage.ClassId, product.ID.ToString());
+                        filterdata.Add(cachedImage.ClassId, interest.ID.ToString());
                     }
                 }
                 FiltergridLayout.Children.Add(filter, i, 0);
@@ -604,9 +604,9 @@ namespace DallaLio.Views
                         // filterdata.Add throws on a duplicate key. It is reached only for a tile
                         // whose ClassId is "off", and every tile set "on" at build time was added
                         // at the same moment, so a key never goes in twice.
-                        filterdata.Add(cachedImage.ClassId, product.ID.ToString());
+                        filterdata.Add(cachedImage.ClassId, interest.ID.ToString());
                         FilterBindSubcategory();
-                        arealabel.Text = "BY " + product.Name.ToUpper();
+                        arealabel.Text = "BY " + interest.Name.ToUpper();
                     }
                     else if (filterlabel.ClassId == "on")
                     {
@@ -636,10 +636,10 @@ namespace DallaLio.Views
                     {
                         filterlabel.BackgroundColor = Color.FromRgb(175, 150, 193);
                         filterlabel.ClassId = "on";
-                        filterdata.Add(cachedImage.ClassId, product.ID.ToString());
+                        filterdata.Add(cachedImage.ClassId, interest.ID.ToString());
                         filterselected = cachedImage.ClassId;
                         FilterBindSubcategory();
-                        arealabel.Text = "BY " + product.Name.ToUpper();
+                        arealabel.Text = "BY " + interest.Name.ToUpper();
                     }
                 };
                 cachedImage.GestureRecognizers.Add(filterclick);

@@ -96,11 +96,11 @@ namespace DallaLio.Views
                 if (!File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt")))
                 {
                     subscribe.IsVisible = false;
-                    var FavJsonpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
+                    var subscribesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
 
-                    if (File.Exists(FavJsonpath))
+                    if (File.Exists(subscribesPath))
                     {
-                        var JsonData = File.ReadAllText(FavJsonpath);
+                        var JsonData = File.ReadAllText(subscribesPath);
                         CheckSubscriptions data = JsonConvert.DeserializeObject<CheckSubscriptions>(JsonData);
                         // This sets the button text and IsIDSubscribed as a side effect. Its
                         // return value is not used.
@@ -113,11 +113,11 @@ namespace DallaLio.Views
                 {
                     var SubDetails = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyDeviceID.txt");
                     SubscriberID = File.ReadAllText(SubDetails);
-                    var FavJsonpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
+                    var subscribesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
 
-                    if (File.Exists(FavJsonpath))
+                    if (File.Exists(subscribesPath))
                     {
-                        var JsonData = File.ReadAllText(FavJsonpath);
+                        var JsonData = File.ReadAllText(subscribesPath);
                         CheckSubscriptions data = JsonConvert.DeserializeObject<CheckSubscriptions>(JsonData);
                         IsSubscribed(data);
                         CreateTagList(data);

@@ -52,12 +52,12 @@ namespace DallaLio.Views
             // This sets the button back to its unsubscribed label even if IsSubscribed above
             // marked the area as subscribed. Online, the later IsSubscribed calls restore the
             // unsubscribe label; offline, the button is hidden.
-            string ClippedStringvalue = (string)Application.Current.Properties["CYVOVAN_Language"];
-            if (ClippedStringvalue == "en")
+            string language = (string)Application.Current.Properties["CYVOVAN_Language"];
+            if (language == "en")
             {
                 subscribe.Text = "SUBSCRIBE";
             }
-            else if (ClippedStringvalue == "mt")
+            else if (language == "mt")
             {
                 subscribe.Text = "ABBONA";
             }
@@ -277,23 +277,23 @@ namespace DallaLio.Views
                // matter.
                BindValues(apiResponse);
 
-                string ClippedStringvalue = (string)Application.Current.Properties["CYVOVAN_Language"];
-                if (ClippedStringvalue == "en")
+                string language = (string)Application.Current.Properties["CYVOVAN_Language"];
+                if (language == "en")
                 {
                     DisplayAlert("MESSAGE", "SUBSCRIBED SUCCESSFULLY", "OK");
                 }
-                else if (ClippedStringvalue == "mt")
+                else if (language == "mt")
                 {
                     DisplayAlert("MESSAGE", "ABBONAJT", "OK");
                 }
                 // The state flag and the button label are changed only after the service reports
                 // success.
                 IsIDSubscribed = 1;
-                if (ClippedStringvalue == "en")
+                if (language == "en")
                 {
                     subscribe.Text = "UNSUBSCRIBE";
                 }
-                else if (ClippedStringvalue == "mt")
+                else if (language == "mt")
                 {
                     subscribe.Text = "ISSEGWIX";
                 }
@@ -334,12 +334,12 @@ namespace DallaLio.Views
 
             if (response.IsSuccessStatusCode)
             {
-                string ClippedStringvalue = (string)Application.Current.Properties["CYVOVAN_Language"];
-                if (ClippedStringvalue == "en")
+                string language = (string)Application.Current.Properties["CYVOVAN_Language"];
+                if (language == "en")
                 {
                     DisplayAlert("MESSAGE", "UNSUBSCRIBED SUCCESSFULLY", "OK");
                 }
-                else if (ClippedStringvalue == "mt")
+                else if (language == "mt")
                 {
                     DisplayAlert("MESSAGE", "WAQQAFT L-AĠĠORNAMENTI", "OK");
                 }
@@ -347,11 +347,11 @@ namespace DallaLio.Views
                 // Returns the page to the subscribe state so the next tap sends a subscribe
                 // request.
                 IsIDSubscribed = 0;
-                if (ClippedStringvalue == "en")
+                if (language == "en")
                 {
                     subscribe.Text = "SUBSCRIBE";
                 }
-                else if (ClippedStringvalue == "mt")
+                else if (language == "mt")
                 {
                     subscribe.Text = "ABBONA";
                 }
@@ -378,20 +378,20 @@ namespace DallaLio.Views
         /// </summary>
         public bool IsSubscribed(CheckSubscriptions datas)
         {
-            var ClippedStringvalue = (string)Application.Current.Properties["CYVOVAN_Language"];
+            var language = (string)Application.Current.Properties["CYVOVAN_Language"];
             // Stops at the first Area_Interest entry equal to this page's id.
             foreach (var item in datas.Data.Area_Interest)
             {
                 if (item == eid.ToString())
                 {
-                    if (ClippedStringvalue == "en")
+                    if (language == "en")
                     {
                         subscribe.Text = "UNSUBSCRIBE";
                         IsIDSubscribed = 1;
                         break;
 
                     }
-                    else if (ClippedStringvalue == "mt")
+                    else if (language == "mt")
                     {
                         subscribe.Text = "ISSEGWIX";
                         IsIDSubscribed = 1;
@@ -409,19 +409,19 @@ namespace DallaLio.Views
         /// </summary>
         public bool IsSubscribedbKP(CheckSubscriptions datas)
         {
-            var ClippedStringvalue = (string)Application.Current.Properties["CYVOVAN_Language"];
+            var language = (string)Application.Current.Properties["CYVOVAN_Language"];
             foreach (var item in datas.Data.Area_Interest)
             {
                 if (item == eid.ToString())
                 {
-                    if (ClippedStringvalue == "en")
+                    if (language == "en")
                     {
                         subscribe.Text = "UNSUBSCRIBE";
                         IsIDSubscribed = 1;
                         break;
 
                     }
-                    else if (ClippedStringvalue == "mt")
+                    else if (language == "mt")
                     {
                         subscribe.Text = "ISSEGWIX";
                         IsIDSubscribed = 1;

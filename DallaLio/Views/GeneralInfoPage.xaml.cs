@@ -178,10 +178,10 @@ namespace DallaLio.Views
 
         void BindSlider(Infos res)
         {
-            List<string> slised = new List<string>();
+            List<string> sliderImages = new List<string>();
             foreach (var s in res.Slider)
             {
-                slised.Add(s.Image);
+                sliderImages.Add(s.Image);
             }
 
             // Tiles are appended to the shared ico list, which starts empty in the constructor, so
@@ -198,16 +198,16 @@ namespace DallaLio.Views
 
             // With no slider images, the carousel and its grid are hidden and the grid's height is
             // set to 0, so no empty band is left above the tiles.
-            if (slised.Count == 0)
+            if (sliderImages.Count == 0)
             {
 
-                abc.IsVisible = false;
+                carousel.IsVisible = false;
                 iSlider.IsVisible = false;
                 iSlider.HeightRequest = 0;
             }
             else
             {
-                abc.ItemsSource = slised;
+                carousel.ItemsSource = sliderImages;
 
             }
             if(res.Icons.Count == 0)

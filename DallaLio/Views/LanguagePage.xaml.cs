@@ -36,7 +36,8 @@ namespace DallaLio.Views
 				backarrow.WidthRequest = 40;
 			}
 			// Replacing the XAML-created CircleImage reassigns the field; only the instances added
-			// to s1 and s2 below are shown, and the tap recognizers attach to these new ones.
+			// to englishHolder and malteseHolder below are shown, and the tap recognizers attach to
+			// these new ones.
 			english = new ImageCircle.Forms.Plugin.Abstractions.CircleImage
 			{
 		
@@ -61,8 +62,8 @@ namespace DallaLio.Views
 				
 			
 			};
-			s1.Children.Add(english);
-			s2.Children.Add(maltese);
+			englishHolder.Children.Add(english);
+			malteseHolder.Children.Add(maltese);
 			var tap1 = new TapGestureRecognizer();
 			
 			tap1.Tapped += async(s, e) => {

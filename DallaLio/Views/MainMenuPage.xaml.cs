@@ -97,16 +97,16 @@ namespace DallaLio.Views
             // title.
             NavigationPage.SetBackButtonTitle(this, string.Empty);
 
-            var gestureTaipImage = new TapGestureRecognizer();
+            var gestureTapImage = new TapGestureRecognizer();
                          
-            gestureTaipImage.Tapped += (s, e) =>
+            gestureTapImage.Tapped += (s, e) =>
             {
                 // Pops from the application's main page navigation without animation, matching the
                 // hardware back button.
                 Application.Current.MainPage.Navigation.PopAsync(false);
             };
 
-            backarrow.GestureRecognizers.Add(gestureTaipImage);
+            backarrow.GestureRecognizers.Add(gestureTapImage);
 
             // Tablets get a wider back arrow, matching the 60 and 40 icon widths used for list
             // rows.

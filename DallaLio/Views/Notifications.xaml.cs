@@ -76,13 +76,13 @@ namespace DallaLio.Views
             }
 
 
-            var imageTapviewRosesandThorns = new TapGestureRecognizer();
-            imageTapviewRosesandThorns.Tapped += (s, e) =>
+            var backarrowTap = new TapGestureRecognizer();
+            backarrowTap.Tapped += (s, e) =>
             {
 
                 Application.Current.MainPage.Navigation.PopAsync();
             };
-            backarrow.GestureRecognizers.Add(imageTapviewRosesandThorns);
+            backarrow.GestureRecognizers.Add(backarrowTap);
 
             GetAllNotifications();
 
@@ -165,8 +165,8 @@ namespace DallaLio.Views
 
             if (response.IsSuccessStatusCode)
             {
-                string Xtrackjson = response.Content.ReadAsStringAsync().Result;
-                ContactViewModel NotificationData = JsonConvert.DeserializeObject<ContactViewModel>(Xtrackjson);
+                string responseJson = response.Content.ReadAsStringAsync().Result;
+                ContactViewModel NotificationData = JsonConvert.DeserializeObject<ContactViewModel>(responseJson);
             }
         }
 
@@ -183,8 +183,8 @@ namespace DallaLio.Views
 
             if (response.IsSuccessStatusCode)
             {
-                string Xtrackjson = await response.Content.ReadAsStringAsync();
-                return Xtrackjson;
+                string responseJson = await response.Content.ReadAsStringAsync();
+                return responseJson;
             }
             else
             {

@@ -126,16 +126,16 @@ namespace DallaLio.Views
             {
                 // With no image list, the carousel and its holder collapse to zero height, and the
                 // Margin reset removes the 10-unit gap beneath it.
-                abc.HeightRequest = 0;
-                abc.Margin = new Thickness(0);
-                xyz.HeightRequest = 0;
+                carousel.HeightRequest = 0;
+                carousel.Margin = new Thickness(0);
+                carouselHolder.HeightRequest = 0;
             }
 
             if (MainPost[index].Notes == null)
             {
-                label4.HeightRequest = 0;
-                label4.IsVisible = false;
-                label4.Margin = new Thickness(0);
+                notesHeading.HeightRequest = 0;
+                notesHeading.IsVisible = false;
+                notesHeading.Margin = new Thickness(0);
                 notesSize.Margin = new Thickness(0);
                 notesSize.HeightRequest = 0;
                 notesSize.IsVisible = false;
@@ -145,22 +145,22 @@ namespace DallaLio.Views
             if (MainPost[index].Budget == null)
             {
                 budget.HeightRequest = 0;
-                label2.HeightRequest = 0;
+                budgetHeading.HeightRequest = 0;
                 budget.IsVisible = false;
                 budget.Margin = new Thickness(0);
-                label2.IsVisible = false;
-                label2.Margin = new Thickness(0);
+                budgetHeading.IsVisible = false;
+                budgetHeading.Margin = new Thickness(0);
 
             }
 
             else if (MainPost[index].Budget.Count == 0)
             {
                 budget.HeightRequest = 0;
-                label2.HeightRequest = 0;
+                budgetHeading.HeightRequest = 0;
                 budget.IsVisible = false;
                 budget.Margin = new Thickness(0);
-                label2.IsVisible = false;
-                label2.Margin = new Thickness(0);
+                budgetHeading.IsVisible = false;
+                budgetHeading.Margin = new Thickness(0);
             }
             else
             {
@@ -171,11 +171,11 @@ namespace DallaLio.Views
 
             if (MainPost[index].Co_Financing == null)
             {
-                label3.IsVisible = false;
+                coFinanceHeading.IsVisible = false;
                 financeSize.IsVisible = false;
-                label3.Margin = new Thickness(0);
+                coFinanceHeading.Margin = new Thickness(0);
                 financeSize.Margin = new Thickness(0);
-                label3.HeightRequest = 0;
+                coFinanceHeading.HeightRequest = 0;
                 financeSize.HeightRequest = 0;
 
 
@@ -307,8 +307,8 @@ namespace DallaLio.Views
             }
             else
             {
-                label3.IsVisible = false;
-                label3.HeightRequest = 0;
+                coFinanceHeading.IsVisible = false;
+                coFinanceHeading.HeightRequest = 0;
                 financeSize.HeightRequest = 0;
             }
 
@@ -448,8 +448,8 @@ namespace DallaLio.Views
 
             if (MainPost[index].Budget == null || MainPost[index].Budget.Count == 0)
             {
-                label2.IsVisible = false;
-                label2.HeightRequest = 0;
+                budgetHeading.IsVisible = false;
+                budgetHeading.HeightRequest = 0;
                 budget.HeightRequest = 0;
             }
             else
@@ -471,12 +471,12 @@ namespace DallaLio.Views
                 title.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
                 subscribe.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
                 subscribe.WidthRequest = 300;
-                label1.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                label2.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                label3.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                label4.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
-                label6.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                label7.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                descriptionHeading.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                budgetHeading.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                coFinanceHeading.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                notesHeading.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
+                contactHeading.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                relatedHeading.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
             }
 
 
@@ -683,12 +683,12 @@ namespace DallaLio.Views
                 {
                     ImageList.Add(item);
                 }
-                abc.ItemsSource = ImageList;
+                carousel.ItemsSource = ImageList;
             }
 
             else
             {
-                abc.HeightRequest = 0;
+                carousel.HeightRequest = 0;
             }
         }
 
@@ -704,8 +704,8 @@ namespace DallaLio.Views
             // unsubscribe.
             if (IsIDSubscribed == 0)
             {
-                var serial = Device.RuntimePlatform;
-                switch (serial)
+                var platform = Device.RuntimePlatform;
+                switch (platform)
                 {
                     case Device.iOS:
                         await RegisterDevice(subscriberJson);
@@ -727,8 +727,8 @@ namespace DallaLio.Views
             }
             else
             {
-                var serial = Device.RuntimePlatform;
-                switch (serial)
+                var platform = Device.RuntimePlatform;
+                switch (platform)
                 {
                     case Device.iOS:
                         await UnSubscribeEvent(subscriberJson);
@@ -926,14 +926,14 @@ namespace DallaLio.Views
 
                 if(items.Data!=null)
                 {
-                    label7.IsVisible = true;  
+                    relatedHeading.IsVisible = true;  
                     relateddatas.IsVisible = true;
                     BindRelatedScheme(items);
                 }
                 else
                 {
-                    label7.IsVisible = false;
-                    label7.HeightRequest = 0;
+                    relatedHeading.IsVisible = false;
+                    relatedHeading.HeightRequest = 0;
                     relateddatas.IsVisible = false;
                     relateddatas.HeightRequest = 0;
                 }

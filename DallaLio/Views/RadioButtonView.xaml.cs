@@ -21,14 +21,14 @@ namespace DallaLio.Views
             contactradio = true;
             feedbackradio = true;
             // Contact starts checked in the XAML, so the default is its translated label. This
-            // must follow InitializeComponent, which creates lbl1.
-            SelectedRadioValue = lbl1.Text;
+            // must follow InitializeComponent, which creates contactLabel.
+            SelectedRadioValue = contactLabel.Text;
         }
-        void OnButtonTapped(object sender, EventArgs e)
+        void OnContactTapped(object sender, EventArgs e)
         {
             contactradio = true;
             contact.Source = "radiobtnchk.png";
-            SelectedRadioValue = lbl1.Text;
+            SelectedRadioValue = contactLabel.Text;
             if (feedbackradio.Equals(true))
             {
                 feedback.Source = "radiobtnunchk.png";
@@ -36,11 +36,11 @@ namespace DallaLio.Views
             }
         }
 
-        void OnButtonTapped1(object sender, EventArgs e)
+        void OnFeedbackTapped(object sender, EventArgs e)
         {
             feedbackradio = true;
             feedback.Source = "radiobtnchk.png";
-            SelectedRadioValue = lbl2.Text;
+            SelectedRadioValue = feedbackLabel.Text;
             if (contactradio.Equals(true))
             {
                 contact.Source = "radiobtnunchk.png";

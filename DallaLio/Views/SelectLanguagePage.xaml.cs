@@ -14,8 +14,8 @@ namespace DallaLio.Views
         private string fileName;
 
         /// <summary>
-        /// Builds both flag images in code and swaps them into the s1/s2 holders declared in the
-        /// XAML; each tap stores "en" or "mt" as the app language.
+        /// Builds both flag images in code and swaps them into the englishHolder and malteseHolder
+        /// declared in the XAML; each tap stores "en" or "mt" as the app language.
         /// </summary>
         public SelectLanguagePage()
 		{
@@ -37,11 +37,11 @@ namespace DallaLio.Views
             }
             var xyz=File.Exists(this.fileName);
             // These replace the CircleImage instances created by InitializeComponent, so they must
-            // be built after it and added to s1/s2 before any gesture is attached.
+            // be built after it and added to their holders before any gesture is attached.
             english = new ImageCircle.Forms.Plugin.Abstractions.CircleImage { BorderColor = Color.FromHex("#A1B2BE"), BorderThickness = 1, HeightRequest = 90, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Center, Source = "english.png" };
             maltese = new ImageCircle.Forms.Plugin.Abstractions.CircleImage { BorderColor = Color.FromHex("#A1B2BE"), BorderThickness = 1, HeightRequest = 90, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Center, Source = "maltese.png" };
-            s1.Children.Add(english);
-            s2.Children.Add(maltese);
+            englishHolder.Children.Add(english);
+            malteseHolder.Children.Add(maltese);
 
             var tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += (s, e) =>
