@@ -269,10 +269,6 @@ namespace DallaLio.Views
         /// </summary>
         public void move()
         {
-            double currentposition = myScrollView.ScrollX;
-            double screenUnits = myScrollView.Width;
-            double maxScroll = myScrollView.ContentSize.Width;
-            double totalwidth = totalgridwidth;
             // This is the number of filter tiles visible at once, possibly fractional. One step
             // scrolls by that many tile widths plus gridspace.
             var gridlayoutlength = (myScrollView.Width / gridunitwidth);
@@ -286,15 +282,13 @@ namespace DallaLio.Views
                 {
                     var tempa = myScrollView.ScrollX;
                     var tempscroll = gridlayoutlength * gridunitwidth + gridspace;
-                    var checkifgreater = totalgridwidth;
                     var totalscroll = tempscroll + tempa;
                     // On iOS a forward step that would overshoot the content is clamped to the
                     // remaining width. This avoids scrolling past the last tile.
-                    double val1 = checkifgreater - totalscroll;
+                    double val1 = totalgridwidth - totalscroll;
                     if (val1 <= 0)
                     {
-                        var temp = checkifgreater - totalscroll;
-                        myScrollView.ScrollToAsync((myScrollView.ScrollX + temp + gridspace), 0, true);
+                        myScrollView.ScrollToAsync((myScrollView.ScrollX + val1 + gridspace), 0, true);
                     }
                     else
                     {
@@ -312,8 +306,6 @@ namespace DallaLio.Views
                 {
                     var tempa = myScrollView.ScrollX;
                     var tempscroll = gridlayoutlength * gridunitwidth + gridspace;
-                    var checkifgreater = totalgridwidth;
-                    var totalscroll = tempa - tempscroll;
                     // On iOS a backward step that would go below 0 snaps to the start instead.
                     if ((tempa - tempscroll) < 0)
                     {
@@ -768,19 +760,17 @@ namespace DallaLio.Views
             // index matches the tile's position.
             int i = int.Parse(pi);
             int id = CategoryChild[i].ID;
-            string ctitle = categoryTitle;
             List<Category> Children = CategoryChild[i].Children;
             List<Post> PostList = CategoryChild[i].Posts;
-            int index = i;
             // A child with its own children opens another page of this kind. A leaf child opens
             // its events and schemes instead.
             if (Children.Count != 0)
             {
-                this.Navigation.PushAsync(new CategoryChildrenPage(id, index, Children, ctitle, filterdata));
+                this.Navigation.PushAsync(new CategoryChildrenPage(id, i, Children, categoryTitle, filterdata));
             }
             else
             {
-                this.Navigation.PushAsync(new EventsAndSchemesPage(id, index, PostList, ctitle, filterdata, 0));
+                this.Navigation.PushAsync(new EventsAndSchemesPage(id, i, PostList, categoryTitle, filterdata, 0));
             }
         }
 

@@ -89,7 +89,7 @@ namespace DallaLio.Views
 
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                gridScroll.HeightRequest = (double)(height) / 1.66;
+                gridScroll.HeightRequest = height / 1.66;
 
                 menu.WidthRequest = 60;
                 notification.WidthRequest = 60;
@@ -271,12 +271,11 @@ namespace DallaLio.Views
                 {
                     double val = myScrollView.ScrollX;
                     double value1 = (widthvalue * gridunitwidth) + gridspace;
-                    double totalwidth = totalgridwidth;
                     double value2 = val + value1;
-                    double difference = totalwidth - value2;
+                    double difference = totalgridwidth - value2;
                     if (difference <= 0)
                     {
-                        double valuewidth = totalwidth - value2 - 10;
+                        double valuewidth = totalgridwidth - value2 - 10;
                         myScrollView.ScrollToAsync((myScrollView.ScrollX + valuewidth) + gridspace, 0, true);
                     }
                     else
@@ -296,7 +295,6 @@ namespace DallaLio.Views
                 {
                     double val = myScrollView.ScrollX;
                     double value1 = (widthvalue * gridunitwidth) + gridspace;
-                    double totalwidth = totalgridwidth;
                     double value2 = val - value1;
 
                     if (value2 < 0)
@@ -354,15 +352,14 @@ namespace DallaLio.Views
             int databaseId = CategoryArrayList[item].ID;
             var Children = CategoryArrayList[item].Children;
             var Posts = CategoryArrayList[item].Posts;
-            int index = item;
 
             if (Children.Count != 0)  /// if main category has child level categories
             {
-                Navigation.PushAsync(new CategoryChildrenPage(databaseId, index, Children, title, filterdata));
+                Navigation.PushAsync(new CategoryChildrenPage(databaseId, item, Children, title, filterdata));
             }
             else
             {
-                Navigation.PushAsync(new EventsAndSchemesPage(databaseId, index, Posts, title, filterdata, page_count));
+                Navigation.PushAsync(new EventsAndSchemesPage(databaseId, item, Posts, title, filterdata, page_count));
 
             }
 

@@ -849,15 +849,13 @@ namespace DallaLio.Views
                 }
                 else
                 {
-                    double cu_pos1 = myScrollView.ScrollX;
-                    double shift2 = ((scrollby * gridunitwidth) + gridspace);
-                    double totalgridw2 = totalgridwidth;
-                    double n_pos = (cu_pos1 + shift2);
-                    var n = totalgridw2 - n_pos;
-                    if (n <= 0)
+                    double currentPosition = myScrollView.ScrollX;
+                    double shift = ((scrollby * gridunitwidth) + gridspace);
+                    double newPosition = (currentPosition + shift);
+                    var remaining = totalgridwidth - newPosition;
+                    if (remaining <= 0)
                     {
-                        var n2 = totalgridw2 - n_pos;
-                        myScrollView.ScrollToAsync(myScrollView.ScrollX + n2 + gridspace, 0, true);
+                        myScrollView.ScrollToAsync(myScrollView.ScrollX + remaining + gridspace, 0, true);
                     }
                     else
                     {
@@ -872,10 +870,10 @@ namespace DallaLio.Views
                     myScrollView.ScrollToAsync(myScrollView.ScrollX - (scrollby * gridunitwidth) - gridspace, 0, true);
                 else
                 {
-                    double cu_pos1 = myScrollView.ScrollX;
-                    double shift2 = ((scrollby * gridunitwidth) + gridspace);
-                    var n1 = cu_pos1 - shift2;
-                    if (n1 < 0)
+                    double currentPosition = myScrollView.ScrollX;
+                    double shift = ((scrollby * gridunitwidth) + gridspace);
+                    var newPosition = currentPosition - shift;
+                    if (newPosition < 0)
                     {
                         myScrollView.ScrollToAsync(0, 0, true);
                     }

@@ -458,11 +458,10 @@ namespace DallaLio.Views
                 CheckSubscriptions apiResponse = JsonConvert.DeserializeObject<CheckSubscriptions>(jsonData);
                 CreateTagList(apiResponse);
 
-                string json = jsonData;
                 var path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Subscribes.txt");
                 // Subscribes.txt is overwritten only when the lookup succeeds, so a failed request
                 // or a network failure keeps the last stored subscriptions.
-                File.WriteAllText(path, json);
+                File.WriteAllText(path, jsonData);
             }
             // Always returns null; callers rely on the side effects (the file and RegisteredTags)
             // instead.

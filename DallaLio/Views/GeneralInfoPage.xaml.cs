@@ -68,7 +68,6 @@ namespace DallaLio.Views
             public ObservableCollection<Icons> MenuItems { get; set; }
             public HomePageMasterViewModel(List<Icons> ic )
             {
-                var w = CrossScreen.Current.Size.Width;
                 MenuItems = new ObservableCollection<Icons>();
 
 
@@ -163,15 +162,13 @@ namespace DallaLio.Views
             // The page content is followed by the platform style block: a font-face style on iOS,
             // nothing on Android.
             htmlSource.Html = result.Data.Content + fontFamily;
-            var red = generalInfos;
-           
-            red.Text = result.Data.Content + fontFamily;
+            generalInfos.Text = result.Data.Content + fontFamily;
             // iOS uses the SF font name, Android uses the file#family form, and any other platform
             // uses the Assets path form.
-            red.FontFamily = Device.RuntimePlatform == "iOS" ? "SF-Pro-Text-Light" : (Device.RuntimePlatform == "Android" ? "Roboto-Light.ttf#Roboto-Light" : "Assets/Fonts/Roboto-Light.ttf#Roboto-Light");
+            generalInfos.FontFamily = Device.RuntimePlatform == "iOS" ? "SF-Pro-Text-Light" : (Device.RuntimePlatform == "Android" ? "Roboto-Light.ttf#Roboto-Light" : "Assets/Fonts/Roboto-Light.ttf#Roboto-Light");
             // The generalInfos label is declared in the XAML inside browserview and is added to it
             // again here.
-            browserview.Children.Add(red);
+            browserview.Children.Add(generalInfos);
           
 
         }

@@ -835,9 +835,7 @@ namespace DallaLio.Views
 
         string BindValues(ContactViewModel ResponseList)
         {
-            string output = ResponseList.Data;
-
-            return output;
+            return ResponseList.Data;
         }
 
 

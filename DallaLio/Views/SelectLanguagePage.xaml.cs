@@ -35,7 +35,6 @@ namespace DallaLio.Views
             {
                 this.fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MtCategoriesAndFilters.txt");
             }
-            var xyz=File.Exists(this.fileName);
             // These replace the CircleImage instances created by InitializeComponent, so they must
             // be built after it and added to their holders before any gesture is attached.
             english = new ImageCircle.Forms.Plugin.Abstractions.CircleImage { BorderColor = Color.FromHex("#A1B2BE"), BorderThickness = 1, HeightRequest = 90, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Center, Source = "english.png" };
