@@ -221,16 +221,16 @@ namespace DallaLio.Views
 
             // The search labels open the results page only after a filter has been selected, which
             // is when isClicked is 1. Until then, tapping them does nothing.
-            var intructiontap = new TapGestureRecognizer();
-            intructiontap.Tapped += (s, e) =>
+            var instructionTap = new TapGestureRecognizer();
+            instructionTap.Tapped += (s, e) =>
             {
                 if (isClicked != 0) {
                     Navigation.PushAsync(new FiltersEventPage(cur_iD, cur_postlist, cur_EventTitle));
                 }
             };
-            instruction.GestureRecognizers.Add(intructiontap);
-            searchlabel.GestureRecognizers.Add(intructiontap);
-            arealabel.GestureRecognizers.Add(intructiontap);
+            instruction.GestureRecognizers.Add(instructionTap);
+            searchlabel.GestureRecognizers.Add(instructionTap);
+            arealabel.GestureRecognizers.Add(instructionTap);
 
         }
         /// <summary>
@@ -280,15 +280,15 @@ namespace DallaLio.Views
                 }
                 else
                 {
-                    var tempa = myScrollView.ScrollX;
-                    var tempscroll = gridlayoutlength * gridunitwidth + gridspace;
-                    var totalscroll = tempscroll + tempa;
+                    var currentPosition = myScrollView.ScrollX;
+                    var shift = gridlayoutlength * gridunitwidth + gridspace;
+                    var newPosition = shift + currentPosition;
                     // On iOS a forward step that would overshoot the content is clamped to the
                     // remaining width. This avoids scrolling past the last tile.
-                    double val1 = totalgridwidth - totalscroll;
-                    if (val1 <= 0)
+                    double remaining = totalgridwidth - newPosition;
+                    if (remaining <= 0)
                     {
-                        myScrollView.ScrollToAsync((myScrollView.ScrollX + val1 + gridspace), 0, true);
+                        myScrollView.ScrollToAsync((myScrollView.ScrollX + remaining + gridspace), 0, true);
                     }
                     else
                     {
@@ -304,10 +304,10 @@ namespace DallaLio.Views
                 }
                 else
                 {
-                    var tempa = myScrollView.ScrollX;
-                    var tempscroll = gridlayoutlength * gridunitwidth + gridspace;
+                    var currentPosition = myScrollView.ScrollX;
+                    var shift = gridlayoutlength * gridunitwidth + gridspace;
                     // On iOS a backward step that would go below 0 snaps to the start instead.
-                    if ((tempa - tempscroll) < 0)
+                    if ((currentPosition - shift) < 0)
                     {
                         myScrollView.ScrollToAsync((0), 0, true);
                     }
@@ -379,8 +379,8 @@ namespace DallaLio.Views
                 arrow.IsVisible = false;
             }
             this.FiltergridLayout.BackgroundColor = Color.White;
-            var taskCount = FilterArrayList.Count;
-            for (var index = 0; index < taskCount; index += 1)
+            var filterCount = FilterArrayList.Count;
+            for (var index = 0; index < filterCount; index += 1)
             {
                 FiltergridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(wid / val) });
             }

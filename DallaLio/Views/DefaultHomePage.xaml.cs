@@ -269,14 +269,14 @@ namespace DallaLio.Views
                 }
                 else
                 {
-                    double val = myScrollView.ScrollX;
-                    double value1 = (widthvalue * gridunitwidth) + gridspace;
-                    double value2 = val + value1;
-                    double difference = totalgridwidth - value2;
-                    if (difference <= 0)
+                    double currentPosition = myScrollView.ScrollX;
+                    double shift = (widthvalue * gridunitwidth) + gridspace;
+                    double newPosition = currentPosition + shift;
+                    double remaining = totalgridwidth - newPosition;
+                    if (remaining <= 0)
                     {
-                        double valuewidth = totalgridwidth - value2 - 10;
-                        myScrollView.ScrollToAsync((myScrollView.ScrollX + valuewidth) + gridspace, 0, true);
+                        double lastStep = totalgridwidth - newPosition - 10;
+                        myScrollView.ScrollToAsync((myScrollView.ScrollX + lastStep) + gridspace, 0, true);
                     }
                     else
                     {
@@ -293,11 +293,11 @@ namespace DallaLio.Views
                 }
                 else
                 {
-                    double val = myScrollView.ScrollX;
-                    double value1 = (widthvalue * gridunitwidth) + gridspace;
-                    double value2 = val - value1;
+                    double currentPosition = myScrollView.ScrollX;
+                    double shift = (widthvalue * gridunitwidth) + gridspace;
+                    double newPosition = currentPosition - shift;
 
-                    if (value2 < 0)
+                    if (newPosition < 0)
                     {
 
                         // Handle the case when ScrollX is close to or at 0

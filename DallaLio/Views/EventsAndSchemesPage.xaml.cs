@@ -250,8 +250,8 @@ namespace DallaLio.Views
             {
                 onScrolled();
             };
-            var swipeRecognizer = new TapGestureRecognizer();
-            swipeRecognizer.Tapped += async (s, e) =>
+            var backarrowTap = new TapGestureRecognizer();
+            backarrowTap.Tapped += async (s, e) =>
             {
                 var pagesLeft = pg_count;
 
@@ -270,7 +270,7 @@ namespace DallaLio.Views
                 }
              
             };
-            backarrow.GestureRecognizers.Add(swipeRecognizer);
+            backarrow.GestureRecognizers.Add(backarrowTap);
            
             // On iOS a 5-unit gap is added to each arrow scroll, and move() takes the clamped
             // path. Android scrolls by exactly one view width.

@@ -472,19 +472,19 @@ namespace DallaLio.Views
         {
             // Clears first, so repeated calls rebuild the list instead of appending duplicates.
             RegisteredTags.Clear();
-            foreach (var item5 in data.Data.Area_Interest)
+            foreach (var id in data.Data.Area_Interest)
             {
                 // Each tag is a prefix plus the raw id. For example, area 12 gives
                 // "area_interest_12", and event 7 gives "event_scheme_7".
-                RegisteredTags.Add("area_interest_" + item5 + "");
+                RegisteredTags.Add("area_interest_" + id);
             }
-            foreach (var item5 in data.Data.Event_Scheme)
+            foreach (var id in data.Data.Event_Scheme)
             {
-                RegisteredTags.Add("event_scheme_" + item5 + "");
+                RegisteredTags.Add("event_scheme_" + id);
             }
-            foreach (var item5 in data.Data.Category)
+            foreach (var id in data.Data.Category)
             {
-                RegisteredTags.Add("category_" + item5 + "");
+                RegisteredTags.Add("category_" + id);
             }
             // Always returns null; the tags are left in RegisteredTags for the registration calls.
             return null;

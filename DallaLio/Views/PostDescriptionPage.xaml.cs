@@ -463,9 +463,9 @@ namespace DallaLio.Views
             // This must come before the interest icons are built further down, because each icon
             // is created with size h: 40 by default, 60 on screens wider than 760. The Large title
             // font set here also overrides the title sizing chosen earlier.
-            var myDensity = CrossScreen.Current.Size;
+            var screenSize = CrossScreen.Current.Size;
 
-            if (myDensity.Width > 760)
+            if (screenSize.Width > 760)
             {
                 h = 60;
                 title.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
@@ -568,9 +568,9 @@ namespace DallaLio.Views
             {
                 for (int i = 0; i < MainPost[index].Interest.Count; i++)
                 {
-                    var tags = MainPost[index].Interest[i].Name;
+                    var interestName = MainPost[index].Interest[i].Name;
 
-                    var tagsL = new StackLayout
+                    var interestTile = new StackLayout
                     {
                         Orientation = StackOrientation.Vertical,
 
@@ -584,7 +584,7 @@ namespace DallaLio.Views
                         HeightRequest = h,
                         WidthRequest = h,
 
-                        ClassId = tags,
+                        ClassId = interestName,
                         CacheDuration = TimeSpan.FromDays(30),
                         DownsampleToViewSize = true,
                         RetryCount = 0,
@@ -599,8 +599,8 @@ namespace DallaLio.Views
                         FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                     };
 
-                    tagsL.Children.Add(cachedImage);
-                    tagsL.Children.Add(add);
+                    interestTile.Children.Add(cachedImage);
+                    interestTile.Children.Add(add);
 
                     var tapGestureRecognizer = new TapGestureRecognizer();
 
@@ -615,7 +615,7 @@ namespace DallaLio.Views
 
                     cachedImage.GestureRecognizers.Add(tapGestureRecognizer);
 
-                    desc_holder.Children.Add(tagsL);
+                    desc_holder.Children.Add(interestTile);
                     // descname becomes visible as soon as any interest exists, showing its
                     // translated "tap" text until an icon is tapped.
                     descname.IsVisible = true;

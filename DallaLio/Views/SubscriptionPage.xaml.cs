@@ -31,7 +31,7 @@ namespace DallaLio.Views
         /// <summary>
         /// The subscription data.
         /// </summary>
-        public ObservableCollection<SubscriptionData> CategoryArrayList;
+        public ObservableCollection<SubscriptionData> SubscriptionList;
 
         /// <summary>
         /// The list view showing the subscriptions
@@ -54,7 +54,7 @@ namespace DallaLio.Views
             this.ListView.ItemSelected += this.ListView_ItemSelected;
 
             var devicewidth = ScreenSize.Width;
-            this.CategoryArrayList = new ObservableCollection<SubscriptionData>();
+            this.SubscriptionList = new ObservableCollection<SubscriptionData>();
 
             string language = (string)Application.Current.Properties["CYVOVAN_Language"];
             // The unsubscribe-all button starts hidden on UWP, but BindValues may show it later
@@ -141,9 +141,9 @@ namespace DallaLio.Views
             int position;
             int.TryParse(((Button)Sender).ClassId, out position);
             // The button's ClassId holds the row's Indexer, which BindValues sets to the row's
-            // position in CategoryArrayList, so it indexes that list directly. If parsing fails,
+            // position in SubscriptionList, so it indexes that list directly. If parsing fails,
             // position stays 0 and the first row is used.
-            var delete = new EventSubscription { type = this.CategoryArrayList[position].Object_Type, id = this.CategoryArrayList[position].Object_ID.ToString(), subscriber_id = this.subscriberid };
+            var delete = new EventSubscription { type = this.SubscriptionList[position].Object_Type, id = this.SubscriptionList[position].Object_ID.ToString(), subscriber_id = this.subscriberid };
 
             await this.UnSubscribeEvent(delete);
             // UnSubscribeEvent awaits Checksub, so the tags passed here are the ones rebuilt after
@@ -292,7 +292,7 @@ namespace DallaLio.Views
 
                 // The list is cleared before it is fetched again, because BindValues only appends
                 // rows and would otherwise show them twice.
-                this.CategoryArrayList.Clear();
+                this.SubscriptionList.Clear();
                 // This text is in English whatever the language setting; BindValues replaces it
                 // when the new list comes back empty.
                 this.NetworkErrorLabel.Text = "You have not subscribed to any events/schemes or categories. ";
@@ -357,7 +357,7 @@ namespace DallaLio.Views
 
                 // As with unsubscribing from all, the list is cleared first so the new fetch does
                 // not append duplicate rows.
-                this.CategoryArrayList.Clear();
+                this.SubscriptionList.Clear();
                 await this.Checksub();
                 this.GetAPIDataAsync();
             }
@@ -422,7 +422,7 @@ namespace DallaLio.Views
                     colored = Color.White;
                 }
 
-                this.CategoryArrayList.Add(new SubscriptionData
+                this.SubscriptionList.Add(new SubscriptionData
                 {
                     ID = objJsonModel.ID,
                     Indexer = count.ToString(),
@@ -437,7 +437,7 @@ namespace DallaLio.Views
 
             // ItemsSource is set directly here, so the ItemsSource binding in the XAML is not what
             // fills the list.
-            this.ListView.ItemsSource = this.CategoryArrayList;
+            this.ListView.ItemsSource = this.SubscriptionList;
             this.BindingContext = new SubscriptionModel();
             this.SubCategoryItemsListView.IsVisible = true;
             this.Loader.IsVisible = false;
