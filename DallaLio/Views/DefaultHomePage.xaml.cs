@@ -159,7 +159,7 @@ namespace DallaLio.Views
             else
             {
                 var results = File.ReadAllText(fileName);
-                result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results.ToString());
+                result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results);
 
                 BindFilterValues(result.Data);
                 BindValues(result.Data);
@@ -787,7 +787,7 @@ namespace DallaLio.Views
             if (response.IsSuccessStatusCode)
             {
                 var results = response.Content.ReadAsStringAsync().Result;
-                var resultsArray = JsonConvert.DeserializeObject<ContactViewModel>(results.ToString());
+                var resultsArray = JsonConvert.DeserializeObject<ContactViewModel>(results);
             }
         }
 
@@ -801,7 +801,7 @@ namespace DallaLio.Views
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
-                var results = JsonConvert.DeserializeObject<NotificationCountDataModel>(content.ToString());
+                var results = JsonConvert.DeserializeObject<NotificationCountDataModel>(content);
                 Int32.TryParse(results.Data, out unreadcount);
                 notificationLabel(unreadcount);
                 return content;
@@ -837,7 +837,7 @@ namespace DallaLio.Views
                 {
                     await Task.Delay(3000);
                     var results = File.ReadAllText(MtfileName);
-                    result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results.ToString());
+                    result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results);
 
                     BindFilterValues(result.Data);
                     BindValues(result.Data);
@@ -896,7 +896,7 @@ namespace DallaLio.Views
                 {
                     await Task.Delay(3000);
                     var results = File.ReadAllText(EnfileName);
-                    result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results.ToString());
+                    result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results);
                
                     BindFilterValues(result.Data);
                     BindValues(result.Data);
@@ -999,7 +999,7 @@ namespace DallaLio.Views
                     {
                      
                         var results = File.ReadAllText(EnfileName);
-                        result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results.ToString());
+                        result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results);
           
                         await Navigation.PushAsync(new DefaultHomePage());
 
@@ -1023,7 +1023,7 @@ namespace DallaLio.Views
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
-                var result = JsonConvert.DeserializeObject<CheckSubscriptions>(content.ToString());
+                var result = JsonConvert.DeserializeObject<CheckSubscriptions>(content);
                 CreateTagList(result);
 
                 string json = await httpClient.GetStringAsync(url);
@@ -1059,7 +1059,7 @@ namespace DallaLio.Views
                     if (language == "mt")
                     {
                         var results = File.ReadAllText(MtfileName);
-                        result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results.ToString());
+                        result = JsonConvert.DeserializeObject<CategoriesAndFiltersViewModel>(results);
                       
                         await Navigation.PushAsync(new DefaultHomePage());
 

@@ -48,8 +48,7 @@ namespace DallaLio.Views
             InitializeComponent();
             var MainPost = PostChild;
             indexer = index;
-            string EventID = PostChild[indexer].ID.ToString();
-            eid = EventID.ToString();
+            eid = PostChild[indexer].ID.ToString();
 
 
 
