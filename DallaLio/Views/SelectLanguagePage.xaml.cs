@@ -11,8 +11,6 @@ namespace DallaLio.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SelectLanguagePage : ContentPage
     {
-        private string fileName;
-
         /// <summary>
         /// Builds both flag images in code and swaps them into the englishHolder and malteseHolder
         /// declared in the XAML; each tap stores "en" or "mt" as the app language.
@@ -20,21 +18,6 @@ namespace DallaLio.Views
         public SelectLanguagePage()
 		{
 			InitializeComponent();
-            string lanPath = string.Empty;
-            // With no stored language, or a value other than "en" or "mt", fileName stays null and
-            // the File.Exists check below returns false.
-            if (Application.Current.Properties.ContainsKey("CYVOVAN_Language"))
-            {
-                lanPath = (string)Application.Current.Properties["CYVOVAN_Language"];
-            }
-            if (lanPath == "en")
-            {
-                this.fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EnCategoriesAndFilters.txt");
-            }
-            else if (lanPath == "mt")
-            {
-                this.fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MtCategoriesAndFilters.txt");
-            }
             // These replace the CircleImage instances created by InitializeComponent, so they must
             // be built after it and added to their holders before any gesture is attached.
             english = new ImageCircle.Forms.Plugin.Abstractions.CircleImage { BorderColor = Color.FromHex("#A1B2BE"), BorderThickness = 1, HeightRequest = 90, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Center, Source = "english.png" };
